@@ -1,0 +1,7 @@
+using Avalonia.Threading;
+using PDFOrganizerWindows.Helpers;
+using PDFOrganizerWindows.Models;
+
+namespace PDFOrganizerWindows.Services
+{
+}
