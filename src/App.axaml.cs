@@ -18,6 +18,8 @@ namespace PDFOrganizerWindows
         public override void Initialize()
         {
             AvaloniaXamlLoader.Load(this);
+            // The palettes, converter keys, FluentTheme and the control styles.
+            InitializeTheme();
         }
 
         private static void WireGlobalExceptionHandlers()

@@ -31,6 +31,12 @@ namespace PDFOrganizerWindows
         private static readonly FuncDataTemplate<object> SubcategoryItemTemplate =
             new FuncDataTemplate<object>((item, scope) => BuildSubcategoryButton());
 
+        // Child entries under a category in the tree are built like subcategory entries.
+        private static class ChildCategoryItemTemplate
+        {
+            public static object Build(IServiceProvider serviceProvider) => BuildSubcategoryButton();
+        }
+
         // Items panel that lays out its children horizontally and wraps.
         private static readonly FuncTemplate<Panel?> HorizontalWrapPanelTemplate =
             new FuncTemplate<Panel?>(() => new WrapPanel { Orientation = Orientation.Horizontal });

@@ -11,6 +11,7 @@ using System.Linq;
 using Avalonia;
 using Avalonia.Collections;
 using Avalonia.Controls;
+using Avalonia.Controls.Templates;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Platform.Storage;
@@ -25,6 +26,13 @@ public partial class MainWindow : Window
     {
         InitializeComponent();
         SetWindowIcon();
+
+        // The code-built item templates and panels of the tree, the AI tiles and the file cards.
+        CategoryTreeControl.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)CategoryItemTemplate.Build(null!));
+        AiStatsControl.ItemsPanel = HorizontalWrapPanelTemplate;
+        AiStatsControl.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildCategoryTile());
+        FileCards.ItemsPanel = new FuncTemplate<Panel?>(BuildFilesPanel);
+        FileCards.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildFileCard());
 
         // Direct|Bubble lets the window see drag events that bubble up from its children. These
         // are added without handledEventsToo, so they skip events a child handler already marked

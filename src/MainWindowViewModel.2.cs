@@ -301,7 +301,7 @@ public partial class MainWindowViewModel : ObservableObject
                 const int chunkSize = 20;
                 for (int i = 0; i < files.Count; i += chunkSize)
                 {
-                    if (!_isContentIndexing || ScanState is ScanState.Scanning or ScanState.Moving) break;
+                    if (!_isContentIndexing || ScanState is ScanState.Scanning || IsOrganizing) break;
 
                     var chunk = files.Skip(i).Take(chunkSize).ToList();
                     int indexedOnUiChunk = 0;

@@ -166,7 +166,7 @@ public partial class MainWindowViewModel : ObservableObject
             // When several custom categories contain a subcategory with this name, the first one
             // listed wins.
             parentCategoryName = manager.CustomCategories
-                .FirstOrDefault(cat => manager.CustomSubcategories(cat).Contains(subcategoryName));
+                .FirstOrDefault(cat => manager.GetCustomSubcategories(cat).Contains(subcategoryName));
 
             if (parentCategoryName is null)
             {

@@ -116,7 +116,7 @@ public partial class MainWindowViewModel : ObservableObject
     {
         // Skips the reload while a scan or classification is running, or when the library path is
         // blank or no longer exists on disk.
-        if (ScanState is ScanState.Scanning or ScanState.Classifying
+        if (ScanState is ScanState.Scanning or ScanState.Analyzing
             || string.IsNullOrWhiteSpace(_pdfLibraryService.LibraryPath)
             || !Directory.Exists(_pdfLibraryService.LibraryPath))
             return;
@@ -130,7 +130,7 @@ public partial class MainWindowViewModel : ObservableObject
                 // started between the first check and this dispatch.
                 await Dispatcher.UIThread.InvokeAsync(async () =>
                 {
-                    if (ScanState is ScanState.Scanning or ScanState.Classifying)
+                    if (ScanState is ScanState.Scanning or ScanState.Analyzing)
                         return;
 
                     // Folders are synced before the library loads, so the refreshed category names
@@ -176,7 +176,7 @@ public partial class MainWindowViewModel : ObservableObject
 
                 // Works in batches of 20 and stops between batches when the flag is cleared or a
                 // scan or classification begins.
-                for (int i = 0; i < files.Count && _isBookCheckRunning && ScanState is not (ScanState.Scanning or ScanState.Classifying); i += 20)
+                for (int i = 0; i < files.Count && _isBookCheckRunning && ScanState is not (ScanState.Scanning or ScanState.Analyzing); i += 20)
                 {
                     var batch = files.Skip(i).Take(20).ToList();
 

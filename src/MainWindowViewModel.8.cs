@@ -15,17 +15,6 @@ namespace PDFOrganizerWindows;
 public partial class MainWindowViewModel : ObservableObject
 {
     /// <summary>
-    /// A set, so selecting the same file twice keeps one entry.
-    /// </summary>
-    [ObservableProperty] private HashSet<Guid> _selectedFileIds = new();
-    [ObservableProperty] private SortOption _sortOption = SortOption.Date;
-    [ObservableProperty] private string _folderName;
-    [ObservableProperty] private ThemeMode _themeMode;
-    [ObservableProperty] private int _foundCount;
-    [ObservableProperty] private int _analysisTotal;
-    [ObservableProperty] private string _analysisMessage;
-
-    /// <summary>
     /// The derived flags depend on scan state, so each one is re-raised for its bindings. Only the
     /// overlay matching the state gets opacity 1.
     /// </summary>
@@ -79,7 +68,7 @@ public partial class MainWindowViewModel : ObservableObject
         OrganizeOverlayOpacity = value ? 1 : 0;
     }
 
-    partial void OnOrganizeProgressChanged((int, int) value)
+    partial void OnOrganizeProgressChanged((int Done, int Total) value)
     {
         OnPropertyChanged(nameof(OrganizeProgressText));
     }

@@ -27,7 +27,7 @@ namespace PDFOrganizerWindows
         /// Di chuyển file vào thư mục đích, giữ ngày thêm + số trang, cập nhật danh sách và UI.
         /// </summary>
         private async Task<bool> MoveFileToFolderAsync(PDFFileModel file, string targetFolder, string displayLabel,
-            PDFCategory? category, PDFSubcategory? subcategory, string? subcategoryName, string? customCategoryName)
+            PDFCategory? category, PDFSubcategory? subcategory, string? subcategoryName = null, string? customCategoryName = null)
         {
             try
             {
@@ -103,11 +103,11 @@ namespace PDFOrganizerWindows
                     Confidence = file.Confidence,
                     NeedsReview = false,
                     ReviewReason = null,
-                    AddedDate = addedDate
+                    AddedDate = addedDate,
+                    PageCount = pageCount ?? file.PageCount,
+                    ClassificationSource = file.ClassificationSource,
+                    ScanState = ScanState.Done
                 };
-                updated.PageCount = pageCount ?? file.PageCount;
-                updated.ClassificationSource = file.ClassificationSource;
-                updated.ScanState = ScanState.Done;
 
                 // Rebuilds the list with only the matching Id replaced, keeping every other entry
                 // in its original order.

@@ -377,7 +377,7 @@ public partial class MainWindowViewModel : ObservableObject
                 StartContentIndex();
                 // Unlike the other commands, this one changes the status message only when a
                 // fallback error exists; otherwise the previous message stays.
-                if (ActiveAIProviderEnum != AIProvider.Local
+                if (ActiveAIProviderEnum != AIProvider.None
                     && _aiClassifierService.LastAICallErrors.Count > 0)
                 {
                     var lastErr = _aiClassifierService.LastAICallErrors.FirstOrDefault();
@@ -413,7 +413,7 @@ public partial class MainWindowViewModel : ObservableObject
     /// </summary>
     private string AiFallbackStatus(string baseMessage)
     {
-        if (ActiveAIProviderEnum == AIProvider.Local)
+        if (ActiveAIProviderEnum == AIProvider.None)
             return baseMessage;
 
         var errs = _aiClassifierService.LastAICallErrors;

@@ -12,6 +12,7 @@ namespace PDFOrganizerWindows {
     using Avalonia.Media.Immutable;
     using Avalonia.Styling;
     using Avalonia.Themes.Fluent;
+    using PDFOrganizerWindows.Converters;
     
     
     /// <summary>
@@ -34,6 +35,7 @@ namespace PDFOrganizerWindows {
             resources.Add("HexToBrushConverter", new HexToBrushConverter());
             resources.Add("BoolToBrushConverter", new BoolToBrushConverter());
             resources.Add("NotNullConverter", new NotNullConverter());
+            resources.Add("ContrastForegroundConverter", new ContrastForegroundConverter());
             Resources = resources;
 
             Styles.Add(new FluentTheme());
@@ -352,6 +354,30 @@ namespace PDFOrganizerWindows {
             });
         }
         
+        /// <summary>
+        /// A slim scroll bar: a track whose thumb is a rounded bar in BrushThumb; range, value
+        /// and orientation follow the scroll bar.
+        /// </summary>
+        private static Control BuildScrollBarTemplate(ScrollBar scrollBar, INameScope scope) {
+            var thumb = new Thumb {
+                Template = new FuncControlTemplate<Thumb>((_, _) => {
+                    var bar = new Border { CornerRadius = new CornerRadius(4) };
+                    bar.Bind(Border.BackgroundProperty, bar.GetResourceObservable("BrushThumb"));
+                    return bar;
+                }),
+            };
+            var track = new Track { Name = "PART_Track", Thumb = thumb, Margin = new Thickness(2) };
+            track[!Track.MinimumProperty] = scrollBar[!RangeBase.MinimumProperty];
+            track[!Track.MaximumProperty] = scrollBar[!RangeBase.MaximumProperty];
+            track[!!Track.ValueProperty] = scrollBar[!!RangeBase.ValueProperty];
+            track[!Track.ViewportSizeProperty] = scrollBar[!ScrollBar.ViewportSizeProperty];
+            track[!Track.OrientationProperty] = scrollBar[!ScrollBar.OrientationProperty];
+            track.IsDirectionReversed = scrollBar.Orientation == Orientation.Vertical;
+            if (scrollBar.Orientation == Orientation.Vertical) track.Width = 10; else track.Height = 10;
+            scope.Register(track.Name, track);
+            return new Border { Background = Brushes.Transparent, Child = track };
+        }
+
         private static Setter Dynamic(AvaloniaProperty property, string key) {
             return new Setter(property, new DynamicResourceExtension(key));
         }
@@ -399,6 +425,13 @@ namespace PDFOrganizerWindows {
             dark.Add("BrushTextSecondary", new ImmutableSolidColorBrush(4284507531U));
             dark.Add("BrushTextMuted", new ImmutableSolidColorBrush(4286150327U));
             dark.Add("BrushTextOnAccent", new ImmutableSolidColorBrush(4278348299U));
+            dark.Add("BrushAccent", new ImmutableSolidColorBrush(4278232716U));
+            dark.Add("BrushAccentHover", new ImmutableSolidColorBrush(4280991403U));
+            dark.Add("BrushAccentLight", new ImmutableSolidColorBrush(855680652U));
+            dark.Add("BrushBorderStrong", new ImmutableSolidColorBrush(4283782506U));
+            dark.Add("BrushCardHover", new ImmutableSolidColorBrush(4281479740U));
+            dark.Add("BrushTextCaption", new ImmutableSolidColorBrush(4288190112U));
+            dark.Add("BrushThumb", new ImmutableSolidColorBrush(4283058776U));
             return dark;
         }
         
@@ -445,6 +478,13 @@ namespace PDFOrganizerWindows {
             light.Add("BrushTextSecondary", new ImmutableSolidColorBrush(4282599249U));
             light.Add("BrushTextMuted", new ImmutableSolidColorBrush(4285164929U));
             light.Add("BrushTextOnAccent", new ImmutableSolidColorBrush(4278348025U));
+            light.Add("BrushAccent", new ImmutableSolidColorBrush(4278225262U));
+            light.Add("BrushAccentHover", new ImmutableSolidColorBrush(4278232716U));
+            light.Add("BrushAccentLight", new ImmutableSolidColorBrush(570460526U));
+            light.Add("BrushBorderStrong", new ImmutableSolidColorBrush(4290294440U));
+            light.Add("BrushCardHover", new ImmutableSolidColorBrush(4294111210U));
+            light.Add("BrushTextCaption", new ImmutableSolidColorBrush(4285229184U));
+            light.Add("BrushThumb", new ImmutableSolidColorBrush(4291347128U));
             return light;
         }
     }

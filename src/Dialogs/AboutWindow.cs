@@ -7,7 +7,7 @@ using Avalonia.Controls;
 
 namespace PDFOrganizerWindows.Dialogs
 {
-    public class AboutWindow : Window
+    public partial class AboutWindow : Window
     {
         private readonly AboutWindowViewModel _viewModel;
 
@@ -29,16 +29,6 @@ namespace PDFOrganizerWindows.Dialogs
                 CloseAction = () => Close()
             };
             DataContext = _viewModel;
-        }
-        /// <summary>
-        /// Passing false skips loading the markup.
-        /// </summary>
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-            {
-                Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
-            }
         }
     }
 }

@@ -8,7 +8,7 @@ using Avalonia.Markup.Xaml;
 
 namespace PDFOrganizerWindows.Dialogs
 {
-    public class HelpWindow : Window
+    public partial class HelpWindow : Window
     {
         private readonly HelpWindowViewModel _viewModel;
 
@@ -39,15 +39,6 @@ namespace PDFOrganizerWindows.Dialogs
             {
                 // Ignore if icon is unavailable.
             }
-        }
-
-        /// <summary>
-        /// With loadXaml false no markup is loaded.
-        /// </summary>
-        public void InitializeComponent(bool loadXaml = true)
-        {
-            if (loadXaml)
-                AvaloniaXamlLoader.Load(this);
         }
     }
 }

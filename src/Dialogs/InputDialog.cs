@@ -14,7 +14,7 @@ namespace PDFOrganizerWindows.Dialogs;
 /// <summary>
 /// 通用输入对话框。
 /// </summary>
-public class InputDialog : Window
+public partial class InputDialog : Window
 {
     private readonly InputDialogViewModel _viewModel;
     private readonly TaskCompletionSource<string?> _tcs = new();
@@ -38,14 +38,6 @@ public class InputDialog : Window
         };
 
         DataContext = _viewModel;
-    }
-
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
     }
 
     /// <summary>

@@ -283,7 +283,7 @@ namespace PDFOrganizerWindows.Models
         /// with the lower numeric value would win. For example, "Reisen" gives Travel, and an
         /// unknown name such as "Archive" falls through to Other.
         /// </summary>
-        public static PDFCategory FromFolderName(string folderName)
+        public static PDFCategory FromFolderName(this string folderName)
         {
             // Blank input returns Other at once, without scanning the enum.
             if (string.IsNullOrWhiteSpace(folderName)) return PDFCategory.Other;

@@ -15,7 +15,7 @@ public record PDFFileModel
     public string Path { get; init; } = string.Empty;
     public PDFCategory Category { get; init; } = PDFCategory.Other;
     public PDFSubcategory Subcategory { get; init; }
-    public string SubcategoryName { get; init; } // Если PDFSubcategory.Other, то строка с описанием, например, "Фитнес и ЗОЖ"
+    public string SubcategoryName { get; init; } // Если PDFSubcategory.None, то строка с описанием, например, "Фитнес и ЗОЖ"
     public string CustomCategoryName { get; init; } // Кастомная категория пользователя (null = не задана)
     public bool IsAnalyzed { get; init; }
     /// <summary>
@@ -73,11 +73,11 @@ public record PDFFileModel
 
     /// <summary>
     /// With a custom category, the label is the free-text SubcategoryName. Otherwise,
-    /// PDFSubcategory.Other shows nothing.
+    /// PDFSubcategory.None shows nothing.
     /// </summary>
     public string SubcategoryLabel => CustomCategoryName is not null
         ? SubcategoryName ?? string.Empty
-        : Subcategory != PDFSubcategory.Other
+        : Subcategory != PDFSubcategory.None
             ? PdfSubcategoryExtensions.AllFolderNames(Subcategory)[(int)Services.LocalizationManager.Instance.CurrentLanguage]
             : string.Empty;
 

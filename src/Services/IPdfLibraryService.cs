@@ -19,4 +19,7 @@ public interface IPdfLibraryService
     IReadOnlyList<PDFFileModel> FilterFiles(string category);
     void AddCategory(string category);
     void SetFiles(IEnumerable<PDFFileModel> files);
+    FileSystemSnapshot RefetchFromDisk();
+    void CommitRefetch(FileSystemSnapshot snapshot);
+    void RefreshFilesIfChanged();
 }

@@ -74,33 +74,62 @@ namespace PDFOrganizerWindows.Services
             }
 
             StatusMessage = LocalizationManager.Instance.T("scanningLibrary");
+            // The walk runs on a pool thread into a snapshot, and _files is swapped only
+            // afterwards, so the old list stays intact during the scan. With
+            // ConfigureAwait(false), the commit may run on that pool thread rather than in the
+            // caller's context.
+            var snapshot = await Task.Run(RefetchFromDisk).ConfigureAwait(false);
+            CommitRefetch(snapshot);
+        }
+
+        /// <summary>
+        /// Walks the library folder and builds the records without touching _files; ids of
+        /// already known files are kept across a refresh so each file keeps the same record id.
+        /// Throws when the folder cannot be read.
+        /// </summary>
+        public FileSystemSnapshot RefetchFromDisk()
+        {
             var rootDirectory = Path.GetFullPath(LibraryPath);
             var options = new EnumerationOptions { RecurseSubdirectories = true, IgnoreInaccessible = true };
-            var scanned = new List<PDFFileModel>();
-
-            // Ids of already known files are kept across a refresh so each
-            // file keeps the same record id.
             var previousIds = new Dictionary<string, Guid>();
-            foreach (var existing in _files)
+            foreach (var existing in _files.ToList())
                 previousIds[existing.Path.ToLowerInvariant()] = existing.Id;
 
-            // Enumeration and record building run on a pool thread into a separate list, and
-            // _files is swapped only afterwards, so the old list stays intact during the scan.
-            // With ConfigureAwait(false), the code after the await may run on that pool thread
-            // rather than in the caller's context.
-            await Task.Run(() =>
-            {
-                foreach (var file in Directory.EnumerateFiles(rootDirectory, "*.pdf", options))
-                    scanned.Add(CreatePdfFile(file, rootDirectory, PreservedIdFor(previousIds, file)));
-            }).ConfigureAwait(false);
+            var scanned = new List<PDFFileModel>();
+            foreach (var file in Directory.EnumerateFiles(rootDirectory, "*.pdf", options))
+                scanned.Add(CreatePdfFile(file, rootDirectory, PreservedIdFor(previousIds, file)));
+            return new FileSystemSnapshot(scanned);
+        }
 
+        /// <summary>
+        /// Swaps in the records of a snapshot and rebuilds the status and the category names.
+        /// </summary>
+        public void CommitRefetch(FileSystemSnapshot snapshot)
+        {
             _files.Clear();
-            _files.AddRange(scanned);
+            _files.AddRange(snapshot.Files);
 
             StatusMessage = _files.Count == 0
                 ? LocalizationManager.Instance.T("libraryEmpty")
                 : LocalizationManager.Instance.T("libraryScanned", _files.Count);
             RefreshCategoryNames();
+        }
+
+        /// <summary>
+        /// Background check: walks the library and commits the result on the UI thread only when
+        /// a file was added, removed, resized or rewritten since the last load.
+        /// </summary>
+        public void RefreshFilesIfChanged()
+        {
+            if (string.IsNullOrWhiteSpace(LibraryPath) || !Directory.Exists(LibraryPath))
+                return;
+
+            var snapshot = RefetchFromDisk();
+            static string Key(PDFFileModel f) => $"{f.Path.ToLowerInvariant()}|{f.SizeBytes}|{f.FileModifiedUtc.Ticks}";
+            if (snapshot.Files.Select(Key).ToHashSet().SetEquals(_files.ToList().Select(Key)))
+                return;
+
+            Avalonia.Threading.Dispatcher.UIThread.Post(() => CommitRefetch(snapshot));
         }
 
         /// <summary>
@@ -209,7 +238,7 @@ namespace PDFOrganizerWindows.Services
         /// the custom category name, and Y becomes the subcategory. R\X\a.pdf sets only the
         /// category, and R\a.pdf sets neither, leaving both to the filename guesses.
         /// </summary>
-        private PDFFileModel CreatePdfFile(string path, string rootDirectory, Guid? preservedId = null)
+        internal PDFFileModel CreatePdfFile(string path, string rootDirectory, Guid? preservedId = null)
         {
             var relative = Path.GetRelativePath(rootDirectory, path);
             var parts = relative.Split(new[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
@@ -366,4 +395,9 @@ namespace PDFOrganizerWindows.Services
             }
         }
     }
+
+    /// <summary>
+    /// The records read from disk by RefetchFromDisk, waiting to be committed.
+    /// </summary>
+    public record FileSystemSnapshot(IReadOnlyList<PDFFileModel> Files);
 }

@@ -138,7 +138,7 @@ public class SmartOrganizeService : ISmartOrganizeService
             {
                 if (scanScope == DriveScanScope.Both)
                     return true;
-                if (scanScope == DriveScanScope.FixedOnly && d.DriveType == DriveType.Fixed)
+                if (scanScope == DriveScanScope.Fixed && d.DriveType == DriveType.Fixed)
                     return true;
                 return scanScope == DriveScanScope.Removable && d.DriveType == DriveType.Removable;
             })
@@ -170,7 +170,7 @@ public class SmartOrganizeService : ISmartOrganizeService
     /// nested folder in either case. Built-in names come from FolderName for the current UI
     /// language, so the same category can land in different folders under different languages.
     /// </summary>
-    private static string GetTargetFolder(PDFFileModel file, string root)
+    internal static string GetTargetFolder(PDFFileModel file, string root)
     {
         if (!string.IsNullOrWhiteSpace(file.CustomCategoryName))
         {
@@ -181,7 +181,7 @@ public class SmartOrganizeService : ISmartOrganizeService
         var lang = LocalizationManager.Instance.CurrentLanguage;
         var category = file.Category.FolderName(lang);
         var categoryPath = Path.Combine(root, category);
-        if (file.Subcategory == PdfSubcategory.None)
+        if (file.Subcategory == PDFSubcategory.None)
             return categoryPath;
         var sub = file.Subcategory.FolderName(lang);
         return Path.Combine(categoryPath, sub);
@@ -191,7 +191,7 @@ public class SmartOrganizeService : ISmartOrganizeService
     /// Appends ' (n)' before the extension until the name is free: if report.pdf and report (1).pdf
     /// exist, the result is report (2).pdf.
     /// </summary>
-    private static string GetUniquePath(string path)
+    internal static string GetUniquePath(string path)
     {
         var dir = Path.GetDirectoryName(path) ?? string.Empty;
         var name = Path.GetFileNameWithoutExtension(path);
