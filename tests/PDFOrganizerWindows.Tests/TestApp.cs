@@ -1,0 +1,59 @@
+// Headless Avalonia for the tests: the real App on the headless platform with Skia drawing, and a
+// fresh HOME / app-data folder per test run so no test touches a person's settings.
+using System.Runtime.CompilerServices;
+using Avalonia;
+using Avalonia.Controls.ApplicationLifetimes;
+using Avalonia.Headless;
+using PDFOrganizerWindows;
+
+[assembly: AvaloniaTestApplication(typeof(PDFOrganizerWindows.Tests.TestApp))]
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace PDFOrganizerWindows.Tests;
+
+public static class TestApp
+{
+    public static readonly string Home = Path.Combine(Path.GetTempPath(), "pdfsort-tests-" + Guid.NewGuid().ToString("N"));
+
+    [ModuleInitializer]
+    internal static void PointHomeAtTemp()
+    {
+        Directory.CreateDirectory(Path.Combine(Home, "Documents"));
+        Directory.CreateDirectory(Path.Combine(Home, ".config"));
+        Directory.CreateDirectory(Path.Combine(Home, ".local", "share"));
+        Environment.SetEnvironmentVariable("HOME", Home);
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, ".config"));
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Home, ".local", "share"));
+    }
+
+    public static AppBuilder BuildAvaloniaApp() =>
+        AppBuilder.Configure<App>()
+            .UseSkia()
+            .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
+
+    /// <summary>
+    /// Runs App's own start under a classic desktop lifetime, as Program.Main does, and returns the
+    /// main window it builds.
+    /// </summary>
+    public static MainWindow StartMainWindow()
+    {
+        var app = (App)Application.Current!;
+        var lifetime = new ClassicDesktopStyleApplicationLifetime();
+        // The headless session has already set the app up without a lifetime, and the setter
+        // refuses after setup, so the field is set the way SetupWithLifetime would have set it.
+        typeof(Application).GetField("_applicationLifetime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .SetValue(app, lifetime);
+        app.OnFrameworkInitializationCompleted();
+        var window = (MainWindow)lifetime.MainWindow!;
+        window.Show();
+        return window;
+    }
+
+    /// <summary>A fresh empty folder under the test HOME.</summary>
+    public static string NewFolder(string name)
+    {
+        var path = Path.Combine(Home, name + "-" + Guid.NewGuid().ToString("N")[..8]);
+        Directory.CreateDirectory(path);
+        return path;
+    }
+}
