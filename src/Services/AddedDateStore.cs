@@ -27,8 +27,8 @@ namespace PDFOrganizerWindows.Services
         /// <summary>
         /// Null until the first LoadAll. After that, reads never touch the disk again.
         /// </summary>
-        private Dictionary<string, double>? _cache;
-        private readonly object _lock = new();
+        private static Dictionary<string, double>? _cache;
+        private static readonly object _lock = new();
 
         public AddedDateStore()
         {

@@ -28,12 +28,12 @@ namespace PDFOrganizerWindows.Services
 
         private string StoragePath => Path.Combine(SaveDirectory, FileName);
 
-        private readonly object _lock = new object();
+        private static readonly object _lock = new object();
         /// <summary>
         /// Null until the first call. After that, every call works on this same dictionary
-        /// instance, so the file is read at most once per instance.
+        /// instance, shared by every store instance, so the file is read at most once.
         /// </summary>
-        private Dictionary<string, string>? _cache;
+        private static Dictionary<string, string>? _cache;
 
         public NeedsReviewStore()
         {

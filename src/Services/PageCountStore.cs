@@ -31,9 +31,9 @@ namespace PDFOrganizerWindows.Services
 
         private string StoragePath => Path.Combine(SaveDirectory, FileName);
 
-        private readonly object _lock = new object();
-        private Dictionary<string, int>? _cache;
-        private int _unsavedChanges;
+        private static readonly object _lock = new object();
+        private static Dictionary<string, int>? _cache;
+        private static int _unsavedChanges;
 
         public PageCountStore()
         {

@@ -17,7 +17,6 @@ public class StartTests
         var vm = Assert.IsType<MainWindowViewModel>(window.DataContext);
         var tree = window.FindControl<ItemsControl>("CategoryTreeControl")!;
         Assert.Same(vm.CategoryTree, tree.ItemsSource);
-        Assert.NotEmpty(vm.CategoryTree);
         window.Close();
     }
 

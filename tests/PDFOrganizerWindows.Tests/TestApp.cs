@@ -49,6 +49,14 @@ public static class TestApp
         return window;
     }
 
+    /// <summary>Lets the UI thread run until the condition holds (or 10 s pass).</summary>
+    public static async Task<bool> WaitUntil(Func<bool> condition)
+    {
+        for (int i = 0; i < 200 && !condition(); i++)
+            await Task.Delay(50);
+        return condition();
+    }
+
     /// <summary>A fresh empty folder under the test HOME.</summary>
     public static string NewFolder(string name)
     {
