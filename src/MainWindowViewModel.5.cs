@@ -310,12 +310,11 @@ public partial class MainWindowViewModel : ObservableObject
                     ? Directory.EnumerateDirectories(catPath).Select(Path.GetFileName).ToList()
                     : new List<string>();
 
-                // A built-in subcategory is shown only when a folder named exactly after its enum
-                // name (ignoring case) exists inside the category folder.
+                // A built-in subcategory is shown only when a folder named after it (its enum name
+                // or a folder name in any language, ignoring case) exists inside the category folder.
                 foreach (var sub in cat.Subcategories())
                 {
-                    var hasFolder = subFolders.FirstOrDefault(n =>
-                        string.Equals(n, sub.ToString(), StringComparison.OrdinalIgnoreCase));
+                    var hasFolder = subFolders.FirstOrDefault(n => sub.MatchesFolder(n!));
 
                     if (hasFolder == null)
                         cm.HideBuiltInSubcategory(sub.ToString(), cat.ToString());

@@ -201,7 +201,9 @@ public partial class MainWindowViewModel : ObservableObject
                 IsOrganizing = false;
 
                 // The organized list replaces the scanned one; the library path is saved to
-                // settings and the watcher is pointed at the new root.
+                // settings and the watcher is pointed at the new root. The library service moves
+                // to the new root too, so later reloads read it instead of the old library.
+                await _pdfLibraryService.SetLibraryPathAsync(libraryRoot);
                 _pdfLibraryService.SetFiles(organized);
                 LibraryPath = libraryRoot;
                 _settingsStore.LibraryPath = libraryRoot;

@@ -10,7 +10,7 @@ public class LibraryTests
 {
     private static readonly string[] InvoiceText =
     {
-        "INVOICE No. 2024-117", "Payment due within 30 days by bank transfer.", "Invoice total 1,250.00 EUR incl. tax.",
+        "INVOICE No. 2024-117", "Payment due within 30 days.", "Invoice total 1,250.00 EUR incl. tax.",
     };
 
     [AvaloniaFact]
@@ -32,6 +32,31 @@ public class LibraryTests
 
         Assert.True(await TestApp.WaitUntil(() => !ReferenceEquals(vm.Files.Single(f => f.Path == path), marked)));
         Assert.False(vm.Files.Single(f => f.Path == path).NeedsReview);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public async Task Scan_into_destination_becomes_the_library_and_keeps_its_subcategory_after_reload()
+    {
+        var window = TestApp.StartMainWindow();
+        var vm = (MainWindowViewModel)window.DataContext!;
+        var oldLibrary = TestApp.NewFolder("old");
+        Pdfs.Write(Path.Combine(oldLibrary, "old.pdf"), "old library file");
+        await vm.ApplyLibraryFolderAsync(oldLibrary);
+        var scanRoot = TestApp.NewFolder("inbox");
+        Pdfs.Write(Path.Combine(scanRoot, "march.pdf"), InvoiceText.Concat(Enumerable.Range(0, 300).Select(_ => "Invoice payment line " + Guid.NewGuid())).ToArray());
+        vm.ScanRoot = scanRoot;
+        vm.DestinationPath = TestApp.NewFolder("dest");
+
+        await vm.ScanLibraryCommand.ExecuteAsync(null);
+        var organized = Assert.Single(vm.Files);
+        vm.OnWindowActivated();
+
+        var libraryRoot = Path.Combine(vm.DestinationPath, "MyPDF");
+        Assert.True(await TestApp.WaitUntil(() => !ReferenceEquals(vm.Files.SingleOrDefault(), organized)));
+        Assert.StartsWith(libraryRoot, Assert.Single(vm.Files).Path);
+        var finance = vm.CategoryTree.Single(n => n.Name == PDFCategory.Finance.FolderName(LocalizationManager.Instance.CurrentLanguage));
+        Assert.Contains(finance.Children, n => n.Name == PDFSubcategory.Invoice.FolderName(LocalizationManager.Instance.CurrentLanguage));
         window.Close();
     }
 }
