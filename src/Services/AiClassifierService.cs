@@ -732,7 +732,7 @@ public class AiClassifierService : IAiClassifierService
         var json = JsonSerializer.Serialize(request);
         var content = new StringContent(json, Encoding.UTF8, "application/json");
         
-        using var msg = new HttpRequestMessage(HttpMethod.Post, "https://api.openai.com/v1/chat/completions")
+        using var msg = new HttpRequestMessage(HttpMethod.Post, AiEndpoint.Url("https://api.openai.com/v1/chat/completions"))
         {
             Content = content
         };
@@ -764,7 +764,7 @@ public class AiClassifierService : IAiClassifierService
             throw new InvalidOperationException("Gemini API key missing");
         
         // Ключ передаётся заголовком X-goog-api-key, а не в URL.
-        var url = "https://generativelanguage.googleapis.com/v1beta/models/gemini-3.6-flash:generateContent";
+        var url = AiEndpoint.Url("https://generativelanguage.googleapis.com/v1beta/models/gemini-3.6-flash:generateContent");
         
         // Asks for a JSON MIME type so the reply text should be the bare object, though
         // ParseAIResponse still tolerates fences.
@@ -906,7 +906,7 @@ public class AiClassifierService : IAiClassifierService
         var json = JsonSerializer.Serialize(request);
         var content = new StringContent(json, Encoding.UTF8, "application/json");
         
-        using var msg = new HttpRequestMessage(HttpMethod.Post, "https://openrouter.ai/api/v1/chat/completions")
+        using var msg = new HttpRequestMessage(HttpMethod.Post, AiEndpoint.Url("https://openrouter.ai/api/v1/chat/completions"))
         {
             Content = content
         };

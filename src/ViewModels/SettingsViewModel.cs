@@ -265,7 +265,7 @@ public partial class SettingsViewModel : ObservableObject
     {
         // The checking text shows while the request runs; the awaited result then replaces it.
         OpenAIValidationStatus = LocalizationManager.Instance.T("checking");
-        var ok = await ValidateKeyAsync("https://api.openai.com/v1/models", OpenAiKey, "Authorization", "Bearer ");
+        var ok = await ValidateKeyAsync(AiEndpoint.Url("https://api.openai.com/v1/models"), OpenAiKey, "Authorization", "Bearer ");
         OpenAIValidationStatus = ok ? LocalizationManager.Instance.T("keyValid") : LocalizationManager.Instance.T("keyInvalid");
     }
 
@@ -274,7 +274,7 @@ public partial class SettingsViewModel : ObservableObject
     {
         GeminiValidationStatus = LocalizationManager.Instance.T("checking");
         // The Gemini key is sent twice: escaped in the query string and again in the header.
-        var url = "https://generativelanguage.googleapis.com/v1beta/models?key=" + Uri.EscapeDataString(GeminiKey);
+        var url = AiEndpoint.Url("https://generativelanguage.googleapis.com/v1beta/models?key=" + Uri.EscapeDataString(GeminiKey));
         var ok = await ValidateKeyAsync(url, GeminiKey, "X-goog-api-key", "");
         GeminiValidationStatus = ok ? LocalizationManager.Instance.T("keyValid") : LocalizationManager.Instance.T("keyInvalid");
     }
@@ -286,7 +286,7 @@ public partial class SettingsViewModel : ObservableObject
 
         // Step one confirms the key by listing models; only a working key goes on to the model
         // check.
-        var keyOk = await ValidateKeyAsync("https://openrouter.ai/api/v1/models", OpenRouterKey, "Authorization", "Bearer ");
+        var keyOk = await ValidateKeyAsync(AiEndpoint.Url("https://openrouter.ai/api/v1/models"), OpenRouterKey, "Authorization", "Bearer ");
         if (!keyOk)
         {
             OpenRouterValidationStatus = LocalizationManager.Instance.T("keyInvalid");
@@ -320,7 +320,7 @@ public partial class SettingsViewModel : ObservableObject
         using var content = new StringContent(json, Encoding.UTF8, "application/json");
 
         using var http = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-        using var msg = new HttpRequestMessage(HttpMethod.Post, "https://openrouter.ai/api/v1/chat/completions") { Content = content };
+        using var msg = new HttpRequestMessage(HttpMethod.Post, AiEndpoint.Url("https://openrouter.ai/api/v1/chat/completions")) { Content = content };
         msg.Headers.Add("Authorization", "Bearer " + apiKey);
         msg.Headers.Add("HTTP-Referer", "PDFSort/1.0");
         msg.Headers.Add("X-Title", "PDFSort");
