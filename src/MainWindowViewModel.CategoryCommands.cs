@@ -346,9 +346,9 @@ public partial class MainWindowViewModel
         
         name = name.Trim();
         
-        // A false result from the manager is reported as an existing category, and nothing else
-        // happens.
-        if (CategoryManager.AddCustomCategory(name))
+        // A name the manager already holds is reported as an existing category, and nothing else
+        // happens; the library service adds the new one, so its names and status follow.
+        if (!CategoryManager.CustomCategories.Contains(name))
         {
             // The manager, the library service, the name lists, the tree and the file list are all
             // refreshed before the folder is made, so a folder error only changes the status

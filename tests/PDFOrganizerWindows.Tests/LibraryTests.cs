@@ -59,4 +59,24 @@ public class LibraryTests
         Assert.Contains(finance.Children, n => n.Name == PDFSubcategory.Invoice.FolderName(LocalizationManager.Instance.CurrentLanguage));
         window.Close();
     }
+
+    [AvaloniaFact]
+    public async Task Add_category_through_its_dialog_reports_added_and_makes_the_folder()
+    {
+        var window = TestApp.StartMainWindow();
+        var vm = (MainWindowViewModel)window.DataContext!;
+        var library = TestApp.NewFolder("cats");
+        await vm.ApplyLibraryFolderAsync(library);
+
+        var adding = vm.AddCategoryCommand.ExecuteAsync(null);
+        var dialog = (InputDialogViewModel)(await TestApp.OpenWindow<InputDialog>()).DataContext!;
+        dialog.InputText = "  Receipts 2024 ";
+        dialog.OkCommand.Execute(null);
+        await adding;
+
+        Assert.Equal(LocalizationManager.Instance.T("categoryAdded", "Receipts 2024"), vm.StatusMessage);
+        Assert.Contains("Receipts 2024", vm.CategoryNames);
+        Assert.True(Directory.Exists(Path.Combine(library, "Receipts 2024")));
+        window.Close();
+    }
 }

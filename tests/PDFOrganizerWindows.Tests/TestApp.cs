@@ -2,6 +2,7 @@
 // fresh HOME / app-data folder per test run so no test touches a person's settings.
 using System.Runtime.CompilerServices;
 using Avalonia;
+using Avalonia.Controls;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless;
 using PDFOrganizerWindows;
@@ -55,6 +56,14 @@ public static class TestApp
         for (int i = 0; i < 200 && !condition(); i++)
             await Task.Delay(50);
         return condition();
+    }
+
+    /// <summary>The newest dialog of type T the main window owns, once it is open.</summary>
+    public static async Task<T> OpenWindow<T>() where T : Window
+    {
+        var owner = ((IClassicDesktopStyleApplicationLifetime)Application.Current!.ApplicationLifetime!).MainWindow!;
+        await WaitUntil(() => owner.OwnedWindows.OfType<T>().Any());
+        return owner.OwnedWindows.OfType<T>().Last();
     }
 
     /// <summary>A fresh empty folder under the test HOME.</summary>
