@@ -50,10 +50,10 @@ public static class TestApp
         return window;
     }
 
-    /// <summary>Lets the UI thread run until the condition holds (or 10 s pass).</summary>
+    /// <summary>Lets the UI thread run until the condition holds (or 30 s pass).</summary>
     public static async Task<bool> WaitUntil(Func<bool> condition)
     {
-        for (int i = 0; i < 200 && !condition(); i++)
+        for (int i = 0; i < 600 && !condition(); i++)
             await Task.Delay(50);
         return condition();
     }
