@@ -42,6 +42,7 @@ public partial class MainWindow : Window
         AddHandler(DragDrop.DragLeaveEvent, MainWindow_DragLeave, RoutingStrategies.Direct | RoutingStrategies.Bubble);
 
         ConnectThemeBinding();
+        MoveSelectedButton.Click += MoveSelectedButton_Click;
 
         if (CategoryTreeControl is not null)
         {
@@ -239,6 +240,29 @@ public partial class MainWindow : Window
         }
 
         return menu;
+    }
+
+    /// <summary>
+    /// The move targets the string commands take: custom categories by name, and subcategories the
+    /// user added (under a custom category, or prefixed under a built-in one) by name.
+    /// </summary>
+    private void MoveSelectedButton_Click(object? sender, RoutedEventArgs e)
+    {
+        if (DataContext is not MainWindowViewModel viewModel)
+            return;
+
+        var flyout = new MenuFlyout();
+        foreach (var node in viewModel.CategoryTree)
+        {
+            if (!node.IsBuiltIn)
+                flyout.Items.Add(CreateMenuItem($"{node.Emoji} {node.Name}", viewModel.MoveSelectedToCustomCategoryCommand, node.Name));
+            foreach (var child in node.Children.Where(c => !node.IsBuiltIn || c.CategoryId.StartsWith(CategoryNode.CustomSubcategoryIdPrefix)))
+                flyout.Items.Add(CreateMenuItem($"{node.Emoji} {node.Name} / {child.Name}", viewModel.MoveSelectedToCustomSubcategoryCommand, child.Name));
+        }
+
+        // Attached rather than the button's own Flyout, so the menu is built before it opens.
+        Avalonia.Controls.Primitives.FlyoutBase.SetAttachedFlyout(MoveSelectedButton, flyout);
+        Avalonia.Controls.Primitives.FlyoutBase.ShowAttachedFlyout(MoveSelectedButton);
     }
 
     private static MenuItem CreateMenuItem(
