@@ -122,6 +122,7 @@ public class AiTests : IClassFixture<AiStub>
         await s.TestOpenRouterCommand.ExecuteAsync(null);
         Assert.StartsWith(T("modelNotFound"), s.OpenRouterValidationStatus);
 
+        s.IsLocalProvider = true;
         s.GeminiKey = "";
         s.IsGeminiProvider = true;
         Assert.True(s.IsLocalProvider && !s.IsGeminiProvider);
