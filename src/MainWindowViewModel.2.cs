@@ -168,7 +168,9 @@ public partial class MainWindowViewModel : ObservableObject
         }
 
         // The tree, the names and the file list are refreshed only after both the metadata and the
-        // folder have changed.
+        // folder have changed. The library is reloaded first, so the recycled folder's files leave
+        // the list.
+        await _pdfLibraryService.LoadLibraryAsync();
         RefreshCategoryTree();
         RefreshCategoryNames();
         RefreshFiles();
