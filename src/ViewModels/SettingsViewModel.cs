@@ -35,6 +35,11 @@ public partial class SettingsViewModel : ObservableObject
     private AIProvider _appliedProvider;
 
     /// <summary>
+    /// Set while SelectProvider shows a refused pick once more, so that pick is not judged again.
+    /// </summary>
+    private bool _replayingRefusal;
+
+    /// <summary>
     /// After ApplyProvider exactly one of these four flags is true; a flag set to true from the
     /// view runs its change handler at the bottom of the class.
     /// </summary>
@@ -207,10 +212,21 @@ public partial class SettingsViewModel : ObservableObject
     /// </summary>
     private void SelectProvider(AIProvider provider)
     {
+        if (_replayingRefusal) return;
         if (provider != AIProvider.None && !HasKey(provider))
         {
             SetKeyWarning(provider);
-            ApplyProvider(_appliedProvider);
+            var previous = _appliedProvider;
+            ApplyProvider(previous);
+            // The pressed button does not follow a change made during its own write, so once that
+            // write is over the refused pick is shown again and undone, which the button follows.
+            Avalonia.Threading.Dispatcher.UIThread.Post(() =>
+            {
+                _replayingRefusal = true;
+                ApplyProvider(provider);
+                _replayingRefusal = false;
+                ApplyProvider(previous);
+            });
             return;
         }
         ApplyProvider(provider);
