@@ -558,11 +558,13 @@ namespace PDFOrganizerWindows
                 .ToList();
 
             // Махам редове, които вече не са в desired
-            var desiredCats = new HashSet<PDFCategory>(desired.Select(s => s.Category));
+            // A row is kept by category and name, so after a language change it is built again
+            // with the new name.
+            var desiredCats = new HashSet<(PDFCategory, string)>(desired.Select(s => (s.Category, s.Name)));
             // Walks backwards so that RemoveAt does not shift rows that have not been checked yet.
             for (var i = AiCategoryStats.Count - 1; i >= 0; i--)
             {
-                if (!desiredCats.Contains(AiCategoryStats[i].Category))
+                if (!desiredCats.Contains((AiCategoryStats[i].Category, AiCategoryStats[i].Name)))
                     AiCategoryStats.RemoveAt(i);
             }
 
