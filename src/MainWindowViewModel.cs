@@ -288,8 +288,13 @@ public partial class MainWindowViewModel : ObservableObject
                 s => StatusMessage = s,
                 (done, total) => ScanProgress = total > 0 ? (double)done / total : 0);
 
+            // The folder becomes the library as after a scan into a destination: the service,
+            // the settings and the watcher move to it, so later reloads read it.
+            await _pdfLibraryService.SetLibraryPathAsync(result.DestinationFolder);
             _pdfLibraryService.SetFiles(result.Files);
             LibraryPath = result.DestinationFolder;
+            _settingsStore.LibraryPath = result.DestinationFolder;
+            ConfigureLibraryWatcher();
             ScanState = ScanState.Done;
             // When nothing was copied, the message names only the destination folder; otherwise it
             // reports the found and copied counts.
