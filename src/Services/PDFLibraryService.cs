@@ -75,10 +75,10 @@ namespace PDFOrganizerWindows.Services
 
             StatusMessage = LocalizationManager.Instance.T("scanningLibrary");
             // The walk runs on a pool thread into a snapshot, and _files is swapped only
-            // afterwards, so the old list stays intact during the scan. With
-            // ConfigureAwait(false), the commit may run on that pool thread rather than in the
-            // caller's context.
-            var snapshot = await Task.Run(RefetchFromDisk).ConfigureAwait(false);
+            // afterwards, so the old list stays intact during the scan. The commit runs back in
+            // the caller's context, so a caller on the UI thread never reads the lists while
+            // they are being rebuilt.
+            var snapshot = await Task.Run(RefetchFromDisk);
             CommitRefetch(snapshot);
         }
 
