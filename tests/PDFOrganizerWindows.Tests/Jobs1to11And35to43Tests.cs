@@ -60,7 +60,7 @@ public class Jobs1to11And35to43Tests
     {
         var library = TestApp.NewFolder("saved");
         var path = Pdfs.Write(Path.Combine(library, "a.pdf"), "a");
-        var language = LocalizationManager.Instance.CurrentLanguage;
+        var before = new SettingsStore();
         _ = new SettingsStore { LibraryPath = library, Theme = ThemeMode.Light, Language = AppLanguage.German };
 
         var window = TestApp.StartMainWindow();
@@ -71,8 +71,8 @@ public class Jobs1to11And35to43Tests
         Assert.Equal((AppLanguage.German, ThemeVariant.Light), (LocalizationManager.Instance.CurrentLanguage, Application.Current!.RequestedThemeVariant));
         Assert.True(await TestApp.WaitUntil(() => window.FindControl<Panel>("ThemeRoot")!.Classes.Contains("light")));
         window.Close();
-        _ = new SettingsStore { Theme = ThemeMode.Dark, Language = language };
-        LocalizationManager.Instance.CurrentLanguage = language;
+        _ = new SettingsStore { Theme = before.Theme, Language = before.Language };
+        LocalizationManager.Instance.CurrentLanguage = before.Language;
     }
 
     [AvaloniaFact]
