@@ -200,14 +200,10 @@ public partial class MainWindowViewModel : ObservableObject
                     (done, total) => OrganizeProgress = (done, total));
                 IsOrganizing = false;
 
-                // The organized list replaces the scanned one; the library path is saved to
-                // settings and the watcher is pointed at the new root. The library service moves
-                // to the new root too, so later reloads read it instead of the old library.
-                await _pdfLibraryService.SetLibraryPathAsync(libraryRoot);
+                // The organized list replaces the scanned one; the new root becomes the library
+                // (service, settings and watcher), so later reloads read it instead of the old one.
+                await ApplyLibraryFolderAsync(libraryRoot);
                 _pdfLibraryService.SetFiles(organized);
-                LibraryPath = libraryRoot;
-                _settingsStore.LibraryPath = libraryRoot;
-                ConfigureLibraryWatcher();
             }
             else
             {
@@ -290,11 +286,8 @@ public partial class MainWindowViewModel : ObservableObject
 
             // The folder becomes the library as after a scan into a destination: the service,
             // the settings and the watcher move to it, so later reloads read it.
-            await _pdfLibraryService.SetLibraryPathAsync(result.DestinationFolder);
+            await ApplyLibraryFolderAsync(result.DestinationFolder);
             _pdfLibraryService.SetFiles(result.Files);
-            LibraryPath = result.DestinationFolder;
-            _settingsStore.LibraryPath = result.DestinationFolder;
-            ConfigureLibraryWatcher();
             ScanState = ScanState.Done;
             // When nothing was copied, the message names only the destination folder; otherwise it
             // reports the found and copied counts.
