@@ -63,7 +63,7 @@ public class Jobs1to11And35to43Tests
         var before = new SettingsStore();
         _ = new SettingsStore { LibraryPath = library, Theme = ThemeMode.Light, Language = AppLanguage.German };
 
-        var window = TestApp.StartMainWindow();
+        var window = TestApp.StartMainWindow(keepSavedLibrary: true);
         var vm = (MainWindowViewModel)window.DataContext!;
 
         Assert.True(await TestApp.WaitUntil(() => vm.Files.Any(f => f.Path == path)));

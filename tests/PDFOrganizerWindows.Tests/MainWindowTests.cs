@@ -29,7 +29,7 @@ public class MainWindowTests
         Directory.CreateDirectory(Path.Combine(TestApp.Home, ".config", "PDFSort"));
         File.WriteAllText(Path.Combine(TestApp.Home, ".config", "PDFSort", "settings.json"),
             $"{{\"LibraryPath\":\"{_library}\",\"Language\":1{settings}}}");
-        var window = TestApp.StartMainWindow();
+        var window = TestApp.StartMainWindow(keepSavedLibrary: true);
         WaitFor(() => Cards(window).Count == 2);
         return window;
     }

@@ -36,8 +36,7 @@ public class OcrTests
     {
         var library = TestApp.NewFolder("library");
         Pdfs.Write(Path.Combine(library, "letter.pdf"), "Dear reader, this letter has a text layer.");
-        // A category folder, as a sorted library has: this library stays saved for the tests after this one,
-        // and the sidebar shows only the categories that have folders.
+        // A category folder, as a sorted library has.
         Pdfs.WriteScan(Path.Combine(library, "Finance", "scan.pdf"), "LIGHTHOUSE");
         var window = TestApp.StartMainWindow();
         var vm = (MainWindowViewModel)window.DataContext!;

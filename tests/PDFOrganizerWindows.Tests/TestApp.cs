@@ -34,10 +34,13 @@ public static class TestApp
 
     /// <summary>
     /// Runs App's own start under a classic desktop lifetime, as Program.Main does, and returns the
-    /// main window it builds.
+    /// main window it builds. Unless the test saved a library to start with, an earlier test's saved
+    /// library is dropped first: its start-time reload would race the test's own library.
     /// </summary>
-    public static MainWindow StartMainWindow()
+    public static MainWindow StartMainWindow(bool keepSavedLibrary = false)
     {
+        if (!keepSavedLibrary)
+            new PDFOrganizerWindows.Services.SettingsStore().LibraryPath = "";
         var app = (App)Application.Current!;
         var lifetime = new ClassicDesktopStyleApplicationLifetime();
         // The headless session has already set the app up without a lifetime, and the setter
@@ -47,6 +50,9 @@ public static class TestApp
         app.OnFrameworkInitializationCompleted();
         var window = (MainWindow)lifetime.MainWindow!;
         window.Show();
+        // The headless window posts its activation; it runs now, as a shown window is active before
+        // anyone can use it, so its reload never lands in the middle of a test's steps.
+        Avalonia.Threading.Dispatcher.UIThread.RunJobs();
         return window;
     }
 
