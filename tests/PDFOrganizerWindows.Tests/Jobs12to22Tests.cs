@@ -28,18 +28,13 @@ public class Jobs12to22Tests
     private static string Folder(PDFSubcategory s) => s.FolderName(LocalizationManager.Instance.CurrentLanguage);
     private static string UniqueName() => Guid.NewGuid().ToString("N")[..8] + ".pdf";
 
-    /// <summary>
-    /// The App's main window on the given library with the local classifier. No library is saved
-    /// before or after, so no start loads one in the background while its view model is being built.
-    /// </summary>
+    /// <summary>The App's main window on the given library with the local classifier.</summary>
     private static async Task<(MainWindow, MainWindowViewModel)> Open(string library)
     {
-        var settings = new SettingsStore();
-        (settings.LibraryPath, settings.ActiveProvider) = ("", AIProvider.None);
+        new SettingsStore().ActiveProvider = AIProvider.None;
         var window = TestApp.StartMainWindow();
         var vm = (MainWindowViewModel)window.DataContext!;
         await vm.ApplyLibraryFolderAsync(library);
-        settings.LibraryPath = "";
         return (window, vm);
     }
 

@@ -12,11 +12,10 @@ public class Jobs24to34Tests
     private static AppLanguage Lang => LocalizationManager.Instance.CurrentLanguage;
     private static string T(string key, params object[] args) => LocalizationManager.Instance.T(key, args);
 
-    // The App's window with no saved library to load in the background, then a library chosen and
-    // synced with its folders as activation does; the given custom subcategories are added to it.
+    // The App's window, then a library chosen and synced with its folders as activation does; the
+    // given custom subcategories are added to it.
     private static async Task<(MainWindow, MainWindowViewModel)> Open(string library, params (string Sub, string Parent)[] subs)
     {
-        new SettingsStore().LibraryPath = "";
         var window = TestApp.StartMainWindow();
         var vm = (MainWindowViewModel)window.DataContext!;
         vm.LibraryPath = library;
