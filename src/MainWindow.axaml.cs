@@ -15,6 +15,7 @@ using Avalonia.Controls.Templates;
 using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Platform.Storage;
+using CommunityToolkit.Mvvm.Input;
 using PDFOrganizerWindows.Models;
 using PDFOrganizerWindows.ViewModels;
 
@@ -243,8 +244,9 @@ public partial class MainWindow : Window
     }
 
     /// <summary>
-    /// The move targets the string commands take: custom categories by name, and subcategories the
-    /// user added (under a custom category, or prefixed under a built-in one) by name.
+    /// The move targets: custom categories and the subcategories the user added (under a custom
+    /// category, or prefixed under a built-in one) by name through the string commands; built-in
+    /// categories and their "Category_Subcategory" children through MoveSelectedAsync.
     /// </summary>
     private void MoveSelectedButton_Click(object? sender, RoutedEventArgs e)
     {
@@ -256,8 +258,15 @@ public partial class MainWindow : Window
         {
             if (!node.IsBuiltIn)
                 flyout.Items.Add(CreateMenuItem($"{node.Emoji} {node.Name}", viewModel.MoveSelectedToCustomCategoryCommand, node.Name));
-            foreach (var child in node.Children.Where(c => !node.IsBuiltIn || c.CategoryId.StartsWith(CategoryNode.CustomSubcategoryIdPrefix)))
-                flyout.Items.Add(CreateMenuItem($"{node.Emoji} {node.Name} / {child.Name}", viewModel.MoveSelectedToCustomSubcategoryCommand, child.Name));
+            else if (Enum.TryParse<PDFCategory>(node.CategoryId, out var category))
+                flyout.Items.Add(CreateMenuItem($"{node.Emoji} {node.Name}", new AsyncRelayCommand(() => viewModel.MoveSelectedAsync(category)), node.Name));
+            foreach (var child in node.Children)
+            {
+                if (!node.IsBuiltIn || child.CategoryId.StartsWith(CategoryNode.CustomSubcategoryIdPrefix))
+                    flyout.Items.Add(CreateMenuItem($"{node.Emoji} {node.Name} / {child.Name}", viewModel.MoveSelectedToCustomSubcategoryCommand, child.Name));
+                else if (Enum.TryParse<PDFSubcategory>(child.CategoryId[(child.CategoryId.IndexOf('_') + 1)..], out var subcategory))
+                    flyout.Items.Add(CreateMenuItem($"{node.Emoji} {node.Name} / {child.Name}", new AsyncRelayCommand(() => viewModel.MoveSelectedAsync(subcategory)), child.Name));
+            }
         }
 
         // Attached rather than the button's own Flyout, so the menu is built before it opens.

@@ -154,12 +154,13 @@ public partial class MainWindowViewModel : ObservableObject
     private async Task MoveSelectedToCustomSubcategory(string subcategoryName)
     {
         var categoryName = subcategoryName;
-        // The custom category already selected in the view is the first choice of parent; the
-        // lookup below runs only when none is selected.
-        var parentCategoryName = SelectedCustomCategory;
+        // The custom category viewed is the first choice of parent when it holds this subcategory;
+        // otherwise the lookup below finds the parent.
+        var parentCategoryName = SelectedCustomCategory is { } viewed
+            && CategoryManager.GetCustomSubcategories(viewed).Contains(subcategoryName) ? viewed : null;
         var builtInParent = PDFCategory.Other;
 
-        // Если родительская категория не выбрана, определяем её по имени подкатегории.
+        // Если родительская категория не найдена, определяем её по имени подкатегории.
         if (string.IsNullOrWhiteSpace(parentCategoryName))
         {
             var manager = CategoryManager;
@@ -523,12 +524,13 @@ public partial class MainWindowViewModel : ObservableObject
             }
             else
             {
-                // New cards pass their review and delete requests to the view model's commands,
+                // New cards pass their review, analysis and delete requests to the view model's commands,
                 // using the card's File.
                 var vm = new PDFOrganizerWindows.ViewModels.FileCardViewModel(file, _previewCache);
                 vm.SetSelected(SelectedFileIds.Contains(file.Id));
                 vm.SelectionChanged += OnCardSelectionChanged;
                 vm.MarkReviewedRequested += (c) => MarkAsReviewedCommand.Execute(c.File);
+                vm.AnalyzeRequested += (c) => AnalyzeSingleFileCommand.Execute(c.File);
                 vm.DeleteRequested += (c) => DeleteFileCommand.Execute(c.File);
                 FileCards.Insert(Math.Min(i, FileCards.Count), vm);
                 // The thumbnail load is not awaited, so the image arrives in the background while

@@ -78,6 +78,7 @@ namespace PDFOrganizerWindows.ViewModels
             OnPropertyChanged(nameof(LocalizedOpen));
             OnPropertyChanged(nameof(LocalizedShowInExplorer));
             OnPropertyChanged(nameof(LocalizedMarkAsReviewed));
+            OnPropertyChanged(nameof(LocalizedAnalyze));
             OnPropertyChanged(nameof(LocalizedDelete));
         }
 
@@ -152,11 +153,13 @@ namespace PDFOrganizerWindows.ViewModels
         /// </summary>
         public event Action<FileCardViewModel, bool>? SelectionChanged;
         public event Action<FileCardViewModel>? MarkReviewedRequested;
+        public event Action<FileCardViewModel>? AnalyzeRequested;
         public event Action<FileCardViewModel>? DeleteRequested;
 
         public string LocalizedOpen => LocalizationManager.Instance.T("open");
         public string LocalizedShowInExplorer => LocalizationManager.Instance.T("showInExplorer");
         public string LocalizedMarkAsReviewed => LocalizationManager.Instance.T("markAsReviewed");
+        public string LocalizedAnalyze => LocalizationManager.Instance.T("classify");
         public string LocalizedDelete => LocalizationManager.Instance.T("delete");
 
         /// <summary>
@@ -189,6 +192,12 @@ namespace PDFOrganizerWindows.ViewModels
         private void MarkAsReviewed()
         {
             MarkReviewedRequested?.Invoke(this);
+        }
+
+        [RelayCommand]
+        private void Analyze()
+        {
+            AnalyzeRequested?.Invoke(this);
         }
 
         [RelayCommand]

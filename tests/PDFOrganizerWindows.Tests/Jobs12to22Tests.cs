@@ -10,6 +10,7 @@ using Avalonia.Headless;
 using Avalonia.Headless.XUnit;
 using Avalonia.Input;
 using Avalonia.Input.Raw;
+using Avalonia.VisualTree;
 using PDFOrganizerWindows.Models;
 using PDFOrganizerWindows.Services;
 using PDFOrganizerWindows.ViewModels;
@@ -198,13 +199,25 @@ public class Jobs12to22Tests
     }
 
     [AvaloniaFact]
-    public async Task Open_hands_the_file_to_xdg_open()
+    public async Task Double_click_on_the_thumbnail_hands_the_file_to_xdg_open()
     {
         var library = TestApp.NewFolder("open");
         var pdf = Pdfs.Write(Path.Combine(library, "my report.pdf"), "alpha");
         var (window, vm) = await Open(library);
+        window.UpdateLayout();
+        var card = window.GetVisualDescendants().OfType<Controls.FileCardView>().Single();
 
-        Assert.Equal(new[] { pdf }, await XdgOpenArguments(() => vm.OpenFileCommand.Execute(vm.Files.Single())));
+        Assert.Equal(new[] { pdf }, await XdgOpenArguments(() =>
+        {
+            for (var click = 0; click < 2; click++) // the first click selects the card and shows its overlay
+            {
+                window.UpdateLayout();
+                var thumbnail = card.TranslatePoint(new Point(card.Bounds.Width / 2, 60), window)!.Value;
+                window.MouseDown(thumbnail, MouseButton.Left);
+                window.MouseUp(thumbnail, MouseButton.Left);
+                Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            }
+        }));
         window.Close();
     }
 

@@ -242,9 +242,9 @@ public class Jobs1to11And35to43Tests
         await vm.ApplyLibraryFolderAsync(library);
         var untouched = vm.Files.Single(f => f.Path == second);
 
-        await vm.AnalyzeSingleFileCommand.ExecuteAsync(vm.Files.Single(f => f.Path == first));
+        vm.FileCards.Single(c => c.Path == first).AnalyzeCommand.Execute(null); // the card's context menu
 
-        Assert.Equal(PDFCategory.Finance, vm.Files.Single(f => f.Path == first).Category);
+        Assert.True(await TestApp.WaitUntil(() => vm.Files.Single(f => f.Path == first).Category == PDFCategory.Finance));
         var after = vm.Files.Single(f => f.Path == second);
         Assert.Equal((untouched.Category, untouched.Confidence), (after.Category, after.Confidence));
         window.Close();

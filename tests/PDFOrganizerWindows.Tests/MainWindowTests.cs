@@ -1,5 +1,5 @@
-// The main window as the App builds it, driven by clicks and typing over a library with a Finance, a
-// Legal and a custom Projects folder.
+// The main window as the App builds it, driven by clicks and typing over a library with a Finance (with
+// an Invoices and a Utilities folder), a Legal and a custom Projects folder.
 using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Controls.Primitives;
@@ -26,6 +26,8 @@ public class MainWindowTests
         Pdfs.Write(Path.Combine(_library, "Finance", "invoice.pdf"), "Invoice No. 7. Payment due, bank transfer, tax.");
         Pdfs.Write(Path.Combine(_library, "Legal", "contract.pdf"), "Employment contract between the parties, governed by law.");
         Directory.CreateDirectory(Path.Combine(_library, "Projects"));
+        Directory.CreateDirectory(Path.Combine(_library, "Finance", "Invoices"));
+        Directory.CreateDirectory(Path.Combine(_library, "Finance", "Utilities"));
         Directory.CreateDirectory(Path.Combine(TestApp.Home, ".config", "PDFSort"));
         File.WriteAllText(Path.Combine(TestApp.Home, ".config", "PDFSort", "settings.json"),
             $"{{\"LibraryPath\":\"{_library}\",\"Language\":1{settings}}}");
@@ -92,21 +94,30 @@ public class MainWindowTests
     }
 
     [AvaloniaFact]
-    public void Move_menu_moves_the_selected_card_into_a_custom_category()
+    public void Move_menu_moves_the_selected_card_to_built_in_and_custom_targets_whatever_category_is_viewed()
     {
         var w = Start();
         var move = w.FindControl<Button>("MoveSelectedButton")!;
         Assert.False(move.IsVisible);
 
-        Click(w, Find<Controls.FileCardView>(w, c => ((FileCardViewModel)c.DataContext!).Name == "invoice.pdf"));
-        Assert.True(move.IsVisible);
-        Click(w, move);
-        var menu = (MenuFlyout)FlyoutBase.GetAttachedFlyout(move)!;
-        Assert.True(menu.IsOpen);
-        var item = menu.Items.Cast<MenuItem>().Single(m => ((string)m.Header!).EndsWith("Projects"));
-        item.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+        void MoveTo(string target, params string[] folders)
+        {
+            Click(w, Find<Controls.FileCardView>(w, c => ((FileCardViewModel)c.DataContext!).Name == "invoice.pdf"));
+            Assert.True(move.IsVisible);
+            Click(w, move);
+            var menu = (MenuFlyout)FlyoutBase.GetAttachedFlyout(move)!;
+            Assert.True(menu.IsOpen);
+            var item = menu.Items.Cast<MenuItem>().Single(m => ((string)m.Header!).EndsWith(target));
+            item.RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+            menu.Hide();
+            WaitFor(() => File.Exists(Path.Combine([_library, .. folders, "invoice.pdf"])));
+        }
 
-        WaitFor(() => File.Exists(Path.Combine(_library, "Projects", "invoice.pdf")));
+        MoveTo(" Legal", "Legal");
+        MoveTo("Finance / Invoices", "Finance", "Invoices");
+        MoveTo("Projects", "Projects");
+        Click(w, Find<Button>(w, b => b.DataContext is CategoryNode { Name: "Projects" } && (string?)b.Tag == "category"));
+        MoveTo("Finance / Utilities", "Finance", "Utilities"); // a subcategory Projects does not hold
         w.Close();
     }
 
