@@ -204,15 +204,18 @@ public class Jobs12to22Tests
         var library = TestApp.NewFolder("open");
         var pdf = Pdfs.Write(Path.Combine(library, "my report.pdf"), "alpha");
         var (window, vm) = await Open(library);
+        // Once the thumbnail is in, both clicks land on its image, where the mouse stays.
+        Assert.True(await TestApp.WaitUntil(() => vm.FileCards.Single().Thumbnail != null));
         window.UpdateLayout();
         var card = window.GetVisualDescendants().OfType<Controls.FileCardView>().Single();
+        var thumbnail = card.TranslatePoint(new Point(card.Bounds.Width / 2, 60), window)!.Value;
 
         Assert.Equal(new[] { pdf }, await XdgOpenArguments(() =>
         {
             for (var click = 0; click < 2; click++) // the first click selects the card and shows its overlay
             {
                 window.UpdateLayout();
-                var thumbnail = card.TranslatePoint(new Point(card.Bounds.Width / 2, 60), window)!.Value;
+                AvaloniaHeadlessPlatform.ForceRenderTimerTick(); // input hits what was last drawn
                 window.MouseDown(thumbnail, MouseButton.Left);
                 window.MouseUp(thumbnail, MouseButton.Left);
                 Avalonia.Threading.Dispatcher.UIThread.RunJobs();
