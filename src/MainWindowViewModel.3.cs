@@ -241,6 +241,7 @@ public partial class MainWindowViewModel : ObservableObject
             _settingsStore.LibraryPath = path;
             ConfigureLibraryWatcher();
             StatusMessage = _pdfLibraryService.StatusMessage;
+            SyncCategoriesWithFolder();
             RefreshCategoryNames();
             RefreshCategoryTree();
             RefreshFiles();
@@ -417,6 +418,7 @@ public partial class MainWindowViewModel : ObservableObject
                 RefreshCategoryNames();
                 RefreshCategoryTree();
                 RefreshFiles();
+                StartContentIndex();
             });
         }, token);
     }
@@ -453,8 +455,16 @@ public partial class MainWindowViewModel : ObservableObject
                 // proportional to the whole library.
                 if (WindowListFixer.IsAnyAppWindowActive())
                 {
-                    // This call runs on the background task rather than the UI thread.
-                    _pdfLibraryService.RefreshFilesIfChanged();
+                    // This call runs on the background task rather than the UI thread; a change it
+                    // found is committed on the UI thread and the views follow it there.
+                    if (_pdfLibraryService.RefreshFilesIfChanged())
+                        await Dispatcher.UIThread.InvokeAsync(() =>
+                        {
+                            RefreshCategoryNames();
+                            RefreshCategoryTree();
+                            RefreshFiles();
+                            StartContentIndex();
+                        });
                 }
             }
         }, token);

@@ -524,8 +524,8 @@ public partial class MainWindowViewModel : ObservableObject
             }
             else
             {
-                // New cards pass their review, analysis and delete requests to the view model's commands,
-                // using the card's File.
+                // New cards pass their review, analysis and delete requests to the view model's
+                // commands, using the card's File.
                 var vm = new PDFOrganizerWindows.ViewModels.FileCardViewModel(file, _previewCache);
                 vm.SetSelected(SelectedFileIds.Contains(file.Id));
                 vm.SelectionChanged += OnCardSelectionChanged;

@@ -200,10 +200,12 @@ public partial class MainWindowViewModel : ObservableObject
                     (done, total) => OrganizeProgress = (done, total));
                 IsOrganizing = false;
 
-                // The organized list replaces the scanned one; the new root becomes the library
-                // (service, settings and watcher), so later reloads read it instead of the old one.
+                // The new root becomes the library (service, settings and watcher), so later reloads
+                // read it instead of the old one; the copies' classified records replace the ones
+                // loaded for their paths.
                 await ApplyLibraryFolderAsync(libraryRoot);
-                _pdfLibraryService.SetFiles(organized);
+                var copies = organized.ToDictionary(f => f.Path);
+                _pdfLibraryService.SetFiles(_pdfLibraryService.Files.Select(f => copies.GetValueOrDefault(f.Path, f)));
             }
             else
             {

@@ -1,6 +1,7 @@
 /*
  * Walks a root folder and all folders below it for *.pdf files, building each record the way the
- * library does (PdfLibraryService.CreatePdfFile). Folders that cannot be read are skipped, so a
+ * library does (PdfLibraryService.CreatePdfFile), from its name alone: folders outside the library
+ * say nothing about a file's category. Folders that cannot be read are skipped, so a
  * whole drive can be walked. Progress (the folder being read and the files found so far) is
  * reported at most every 100 ms and once at the end, on the caller's synchronization context, so
  * a caller on the UI thread may touch bound properties.
@@ -42,7 +43,7 @@ public class FileScannerService : IFileScannerService
                 try
                 {
                     foreach (var file in Directory.EnumerateFiles(folder, "*.pdf", options))
-                        found.Add(_records.CreatePdfFile(file, root));
+                        found.Add(_records.CreatePdfFile(file, folder));
                     foreach (var sub in Directory.EnumerateDirectories(folder, "*", options))
                         pending.Push(sub);
                 }

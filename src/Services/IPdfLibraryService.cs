@@ -21,5 +21,5 @@ public interface IPdfLibraryService
     void SetFiles(IEnumerable<PDFFileModel> files);
     FileSystemSnapshot RefetchFromDisk();
     void CommitRefetch(FileSystemSnapshot snapshot);
-    void RefreshFilesIfChanged();
+    bool RefreshFilesIfChanged();
 }

@@ -116,19 +116,20 @@ namespace PDFOrganizerWindows.Services
 
         /// <summary>
         /// Background check: walks the library and commits the result on the UI thread only when
-        /// a file was added, removed, resized or rewritten since the last load.
+        /// a file was added, removed, resized or rewritten since the last load; true then.
         /// </summary>
-        public void RefreshFilesIfChanged()
+        public bool RefreshFilesIfChanged()
         {
             if (string.IsNullOrWhiteSpace(LibraryPath) || !Directory.Exists(LibraryPath))
-                return;
+                return false;
 
             var snapshot = RefetchFromDisk();
             static string Key(PDFFileModel f) => $"{f.Path.ToLowerInvariant()}|{f.SizeBytes}|{f.FileModifiedUtc.Ticks}";
             if (snapshot.Files.Select(Key).ToHashSet().SetEquals(_files.ToList().Select(Key)))
-                return;
+                return false;
 
             Avalonia.Threading.Dispatcher.UIThread.Post(() => CommitRefetch(snapshot));
+            return true;
         }
 
         /// <summary>

@@ -277,12 +277,13 @@ public class Jobs1to11And35to43Tests
     }
 
     [AvaloniaFact]
-    public async Task A_pdf_copied_into_the_library_from_outside_appears()
+    public async Task A_pdf_copied_into_the_library_from_outside_appears_and_is_found_by_its_content()
     {
         var (window, vm) = Start();
         var library = TestApp.NewFolder("lib");
         await vm.ApplyLibraryFolderAsync(library);
-        var outside = Pdfs.Write(Path.Combine(TestApp.NewFolder("elsewhere"), "letter.pdf"), "letter");
+        var outside = Pdfs.Write(Path.Combine(TestApp.NewFolder("elsewhere"), "letter.pdf"), "Greetings from Zanzibar");
+        vm.SearchQuery = "zanzibar";
 
         File.Copy(outside, Path.Combine(library, "letter.pdf"));
 
@@ -299,12 +300,12 @@ public class Jobs1to11And35to43Tests
         await service.SetLibraryPathAsync(library);
         var loaded = service.Files[0];
 
-        service.RefreshFilesIfChanged();
+        Assert.False(service.RefreshFilesIfChanged());
         Dispatcher.UIThread.RunJobs();
         Assert.Same(loaded, service.Files[0]);
 
         Pdfs.Write(Path.Combine(library, "b.pdf"), "b");
-        service.RefreshFilesIfChanged();
+        Assert.True(service.RefreshFilesIfChanged()); // the window refreshes its views on true
         Assert.True(await TestApp.WaitUntil(() => service.Files.Count == 2));
     }
 

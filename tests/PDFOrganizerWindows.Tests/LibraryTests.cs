@@ -36,27 +36,33 @@ public class LibraryTests
     }
 
     [AvaloniaFact]
-    public async Task Scan_into_destination_becomes_the_library_and_keeps_its_subcategory_after_reload()
+    public async Task Scan_into_destination_becomes_the_library_with_its_tree_and_a_rescan_keeps_it_listed()
     {
         var window = TestApp.StartMainWindow();
         var vm = (MainWindowViewModel)window.DataContext!;
         var oldLibrary = TestApp.NewFolder("old");
         Pdfs.Write(Path.Combine(oldLibrary, "old.pdf"), "old library file");
         await vm.ApplyLibraryFolderAsync(oldLibrary);
+        vm.SyncCategoriesWithFolder(); // as an activation does: no Finance folder, no Finance node
         var scanRoot = TestApp.NewFolder("inbox");
-        Pdfs.Write(Path.Combine(scanRoot, "march.pdf"), InvoiceText.Concat(Enumerable.Range(0, 300).Select(_ => "Invoice payment line " + Guid.NewGuid())).ToArray());
+        // A folder of the scan root is no category of the library.
+        Pdfs.Write(Path.Combine(scanRoot, "sub", "march.pdf"), InvoiceText.Concat(Enumerable.Range(0, 300).Select(_ => "Invoice payment line " + Guid.NewGuid())).ToArray());
         vm.ScanRoot = scanRoot;
         vm.DestinationPath = TestApp.NewFolder("dest");
+        var libraryRoot = Path.Combine(vm.DestinationPath, "MyPDF");
+        bool TreeHasInvoices() => vm.CategoryTree.SingleOrDefault(n => n.Name == PDFCategory.Finance.FolderName(LocalizationManager.Instance.CurrentLanguage))?
+            .Children.Any(n => n.Name == PDFSubcategory.Invoice.FolderName(LocalizationManager.Instance.CurrentLanguage)) == true;
 
         await vm.ScanLibraryCommand.ExecuteAsync(null);
+        Assert.True(TreeHasInvoices());
+        await vm.ScanLibraryCommand.ExecuteAsync(null); // the file is already in the library
         var organized = Assert.Single(vm.Files);
         vm.OnWindowActivated();
 
-        var libraryRoot = Path.Combine(vm.DestinationPath, "MyPDF");
         Assert.True(await TestApp.WaitUntil(() => !ReferenceEquals(vm.Files.SingleOrDefault(), organized)));
         Assert.StartsWith(libraryRoot, Assert.Single(vm.Files).Path);
-        var finance = vm.CategoryTree.Single(n => n.Name == PDFCategory.Finance.FolderName(LocalizationManager.Instance.CurrentLanguage));
-        Assert.Contains(finance.Children, n => n.Name == PDFSubcategory.Invoice.FolderName(LocalizationManager.Instance.CurrentLanguage));
+        Assert.True(TreeHasInvoices());
+        Assert.DoesNotContain(vm.CategoryTree, n => n.Name == "sub");
         window.Close();
     }
 
