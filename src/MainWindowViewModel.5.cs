@@ -48,7 +48,8 @@ public partial class MainWindowViewModel : ObservableObject
                 (SelectedSubcategoryName == null || string.Equals(f.SubcategoryName, SelectedSubcategoryName, StringComparison.OrdinalIgnoreCase)));
         else if (SelectedSubcategoryName != null && SelectedCategoryEnum != null)
             q = _pdfLibraryService.Files.Where(f =>
-                string.Equals(f.SubcategoryName, SelectedSubcategoryName, StringComparison.OrdinalIgnoreCase) &&
+                (SelectedSubcategory != null ? f.Subcategory == SelectedSubcategory
+                    : string.Equals(f.SubcategoryName, SelectedSubcategoryName, StringComparison.OrdinalIgnoreCase)) &&
                 f.Category == SelectedCategoryEnum && f.CustomCategoryName == null);
         else if (SelectedCategoryEnum != null)
             q = _pdfLibraryService.Files.Where(f => f.Category == SelectedCategoryEnum && f.CustomCategoryName == null);

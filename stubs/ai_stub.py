@@ -45,6 +45,8 @@ def classify(prompt):
 
 
 class Handler(BaseHTTPRequestHandler):
+    protocol_version = "HTTP/1.1"  # keep-alive, as the real services: every reply has a Content-Length
+
     def reply(self, status, body):
         data = json.dumps(body, ensure_ascii=False).encode()
         self.send_response(status)
@@ -57,6 +59,8 @@ class Handler(BaseHTTPRequestHandler):
         self.reply(status, {"error": {"code": status, "message": message}})
 
     def handle_request(self, routes):
+        # The body is read first, so a refusal leaves none of it in the kept-alive connection.
+        raw = self.rfile.read(int(self.headers.get("Content-Length", 0)))
         url = urlsplit(self.path)
         provider = routes.get(url.path)
         if provider is None:
@@ -70,7 +74,7 @@ class Handler(BaseHTTPRequestHandler):
         if routes is MODELS:
             return self.reply(200, {"data": [{"id": m} for m in ARGS.model]})
         try:
-            body = json.loads(self.rfile.read(int(self.headers.get("Content-Length", 0))))
+            body = json.loads(raw)
             prompt = (body["contents"][0]["parts"][0]["text"] if provider == "gemini"
                       else body["messages"][0]["content"])
         except (ValueError, KeyError, IndexError, TypeError) as e:

@@ -37,6 +37,8 @@ public class CategoryNode : ObservableObject
         _count     = count;
         _isActive  = isActive;
         _children  = new ObservableCollection<CategoryNode>();
+        // The tree adds and removes children in place; the expander bound to HasChildren follows.
+        _children.CollectionChanged += (_, _) => OnPropertyChanged(nameof(HasChildren));
     }
 
     public string Name

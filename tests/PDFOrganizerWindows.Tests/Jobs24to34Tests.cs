@@ -1,4 +1,5 @@
 using Avalonia.Headless.XUnit;
+using Avalonia.VisualTree;
 using PDFOrganizerWindows.Dialogs;
 using PDFOrganizerWindows.Models;
 using PDFOrganizerWindows.Services;
@@ -58,6 +59,8 @@ public class Jobs24to34Tests
         var old = DateTime.UtcNow.AddDays(-3);
         new AddedDateStore().SetAddedDate(Pdfs.Write(Path.Combine(library, finance, invoices, "inv.pdf"), "x"), old);
         new AddedDateStore().SetAddedDate(Pdfs.Write(Path.Combine(library, finance, "loose.pdf"), "x"), old);
+        // A folder named after the enum identifier holds Invoice files too.
+        new AddedDateStore().SetAddedDate(Pdfs.Write(Path.Combine(library, finance, nameof(PDFSubcategory.Invoice), "inv2.pdf"), "x"), old);
         var memo = Pdfs.Write(Path.Combine(library, "Projects", "memo.pdf"), "x");
         new AddedDateStore().SetAddedDate(memo, old);
         new NeedsReviewStore().SetNeedsReview(true, "LowConfidence", memo);
@@ -67,21 +70,21 @@ public class Jobs24to34Tests
         var projects = vm.CategoryTree.Single(n => n.Name == "Projects");
 
         vm.SelectCategoryCommand.Execute(financeNode);
-        Assert.Equal(new[] { "inv.pdf", "loose.pdf" }, Shown(vm));
+        Assert.Equal(new[] { "inv.pdf", "inv2.pdf", "loose.pdf" }, Shown(vm));
         vm.SelectCategoryCommand.Execute(financeNode.Children.Single(c => c.Name == invoices));
-        Assert.Equal(new[] { "inv.pdf" }, Shown(vm));
+        Assert.Equal(new[] { "inv.pdf", "inv2.pdf" }, Shown(vm));
         vm.SelectCategoryCommand.Execute(projects);
         Assert.Equal(new[] { "memo.pdf", "spec.pdf" }, Shown(vm));
         vm.SelectCategoryCommand.Execute(projects.Children.Single());
         Assert.Equal(new[] { "spec.pdf" }, Shown(vm));
         vm.SelectCategoryCommand.Execute(finance); // a tile passes its name
-        Assert.Equal(new[] { "inv.pdf", "loose.pdf" }, Shown(vm));
+        Assert.Equal(new[] { "inv.pdf", "inv2.pdf", "loose.pdf" }, Shown(vm));
         vm.SelectNewFilesCommand.Execute(null);
         Assert.Equal(new[] { "spec.pdf" }, Shown(vm));
         vm.SelectNeedsReviewCommand.Execute(null);
         Assert.Equal(new[] { "memo.pdf" }, Shown(vm));
         vm.SelectAllFilesCommand.Execute(null);
-        Assert.Equal(4, vm.Files.Count);
+        Assert.Equal(5, vm.Files.Count);
         Assert.True(vm.NavAllFilesActive);
 
         vm.ToggleCategoryExpansionCommand.Execute(financeNode);
@@ -301,14 +304,27 @@ public class Jobs24to34Tests
         var library = TestApp.NewFolder("sync");
         var travel = PDFCategory.Travel.FolderName(Lang);
         var tickets = PDFSubcategory.Ticket.FolderName(Lang);
+        var legal = PDFCategory.Legal.FolderName(Lang);
+        Directory.CreateDirectory(Path.Combine(library, legal));
         var (window, vm) = await Open(library);
         Assert.DoesNotContain(vm.CategoryTree, n => n.Name == travel);
+        Avalonia.Controls.Button LegalExpander()
+        {
+            window.UpdateLayout();
+            return window.GetVisualDescendants().OfType<Avalonia.Controls.Button>()
+                .Single(b => b.DataContext is CategoryNode { Name: var n } && n == legal && b.Tag is null);
+        }
+        var expander = LegalExpander();
+        Assert.False(expander.IsVisible);
 
         Directory.CreateDirectory(Path.Combine(library, "Zeta"));
         Directory.CreateDirectory(Path.Combine(library, travel, tickets));
+        Directory.CreateDirectory(Path.Combine(library, legal, PDFSubcategory.Contract.FolderName(Lang)));
         vm.OnWindowActivated();
         Assert.True(await TestApp.WaitUntil(() => vm.CategoryTree.Any(n => n.Name == "Zeta")));
         Assert.Contains(vm.CategoryTree, n => n.Name == travel && n.Children.Any(c => c.Name == tickets));
+        Assert.Same(expander, LegalExpander()); // the leaf's row now shows its expander
+        Assert.True(expander.IsVisible);
         Assert.Contains("Zeta", vm.CategoryNames);
 
         Directory.Delete(Path.Combine(library, "Zeta"));
