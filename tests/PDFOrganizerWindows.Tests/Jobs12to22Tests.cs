@@ -212,8 +212,12 @@ public class Jobs12to22Tests
 
         Assert.Equal(new[] { pdf }, await XdgOpenArguments(() =>
         {
-            for (var click = 0; click < 2; click++) // the first click selects the card and shows its overlay
+            // A lone click first and a pause past the double-click time: once the pointer's paths
+            // have run, the next two clicks land within that time even on a busy machine.
+            for (var click = 0; click < 3; click++) // a click toggles the card's selection and overlay
             {
+                if (click == 1)
+                    Thread.Sleep(600);
                 window.UpdateLayout();
                 AvaloniaHeadlessPlatform.ForceRenderTimerTick(); // input hits what was last drawn
                 window.MouseDown(thumbnail, MouseButton.Left);
