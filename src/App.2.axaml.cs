@@ -203,12 +203,12 @@ public partial class App : Application
                 break;
             case "purple":
                 Current.Resources["SystemAccentColor"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FF6750A4"));
-                Current.Resources["SystemAccentColorLight1"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FFC9E7A7"));
-                Current.Resources["SystemAccentColorLight2"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FFB5D39E"));
-                Current.Resources["SystemAccentColorLight3"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FFA2C195"));
-                Current.Resources["SystemAccentColorDark1"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FF6750A4"));
-                Current.Resources["SystemAccentColorDark2"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FF6750A4"));
-                Current.Resources["SystemAccentColorDark3"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FF6750A4"));
+                Current.Resources["SystemAccentColorLight1"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FFD0BCFF"));
+                Current.Resources["SystemAccentColorLight2"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FFB69DF8"));
+                Current.Resources["SystemAccentColorLight3"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FF9A82DB"));
+                Current.Resources["SystemAccentColorDark1"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FF4F378B"));
+                Current.Resources["SystemAccentColorDark2"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FF381E72"));
+                Current.Resources["SystemAccentColorDark3"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FF21005D"));
                 break;
             case "orange":
                 Current.Resources["SystemAccentColor"] = new Avalonia.Media.SolidColorBrush(Avalonia.Media.Color.Parse("#FFD75C1A"));

@@ -547,8 +547,10 @@ public partial class MainWindowViewModel : ObservableObject
                 StartContentIndex();
             });
         }
-        catch
+        catch (Exception ex)
         {
+            // A library that fails to load says so in the status bar instead of staying empty.
+            Dispatcher.UIThread.Post(() => StatusMessage = LocalizationManager.Instance.T("errorScanning", ex.Message));
         }
     }
 

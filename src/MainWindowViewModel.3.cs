@@ -456,15 +456,23 @@ public partial class MainWindowViewModel : ObservableObject
                 if (WindowListFixer.IsAnyAppWindowActive())
                 {
                     // This call runs on the background task rather than the UI thread; a change it
-                    // found is committed on the UI thread and the views follow it there.
-                    if (_pdfLibraryService.RefreshFilesIfChanged())
-                        await Dispatcher.UIThread.InvokeAsync(() =>
-                        {
-                            RefreshCategoryNames();
-                            RefreshCategoryTree();
-                            RefreshFiles();
-                            StartContentIndex();
-                        });
+                    // found is committed on the UI thread and the views follow it there. A library
+                    // that can't be read is logged and the loop checks again next time.
+                    try
+                    {
+                        if (_pdfLibraryService.RefreshFilesIfChanged())
+                            await Dispatcher.UIThread.InvokeAsync(() =>
+                            {
+                                RefreshCategoryNames();
+                                RefreshCategoryTree();
+                                RefreshFiles();
+                                StartContentIndex();
+                            });
+                    }
+                    catch (Exception ex)
+                    {
+                        AppLogger.Error("PeriodicLibraryCheck", ex);
+                    }
                 }
             }
         }, token);
@@ -723,11 +731,13 @@ public partial class MainWindowViewModel : ObservableObject
     {
         // The selection is copied into a list first, so the loop does not run over the list that
         // SetFiles replaces below.
+        var recycledIds = new HashSet<Guid>();
         foreach (var file in _pdfLibraryService.Files.Where(f => SelectedFileIds.Contains(f.Id)).ToList())
         {
             if (FileOperationsService.DeleteToRecycleBin(file.Path))
             {
                 // Store entries are cleared only for files that were actually recycled.
+                recycledIds.Add(file.Id);
                 _addedDateStore.RemoveAddedDate(file.Path);
                 _needsReviewStore.RemoveNeedsReview(file.Path);
                 _pageCountStore.Remove(file.Path);
@@ -735,12 +745,14 @@ public partial class MainWindowViewModel : ObservableObject
             }
         }
 
-        // The in-memory list drops every selected Id, and the selection set is then emptied.
-        _pdfLibraryService.SetFiles(_pdfLibraryService.Files.Where(f => !SelectedFileIds.Contains(f.Id)));
+        // The in-memory list drops the recycled Ids only, so a file still on disk stays listed, and
+        // the selection set is then emptied. The toast appears only if something was recycled.
+        _pdfLibraryService.SetFiles(_pdfLibraryService.Files.Where(f => !recycledIds.Contains(f.Id)));
         SelectedFileIds.Clear();
         RefreshCategoryNames();
         RefreshFiles();
-        ShowToast(LocalizationManager.Instance.T("toastDeleted"));
+        if (recycledIds.Count > 0)
+            ShowToast(LocalizationManager.Instance.T("toastDeleted"));
         RaiseSelectionChanged();
     }
 

@@ -238,6 +238,7 @@ public partial class MainWindowViewModel : ObservableObject
         try
         {
             var total = toCopy.Count;
+            var copied = 0;
             for (var i = 0; i < total; i++)
             {
                 var file = toCopy[i];
@@ -248,6 +249,7 @@ public partial class MainWindowViewModel : ObservableObject
                     var targetPath = Path.Combine(folderPath, Path.GetFileName(file.Path));
                     targetPath = GetUniqueTargetPath(targetPath);
                     File.Copy(file.Path, targetPath);
+                    copied++;
                 }
                 catch { /* пропускаем */ }
                 // Progress moves forward after every file, whether its copy succeeded or not. For
@@ -258,8 +260,9 @@ public partial class MainWindowViewModel : ObservableObject
                 CurrentScanPath = file.Name;
             }
 
-            StatusMessage = LocalizationManager.Instance.T("copyComplete", total, folderPath);
-            ShowToast(LocalizationManager.Instance.T("toastCopied", total, Path.GetFileName(folderPath)));
+            // The messages count the files actually copied, so a failed copy is not reported.
+            StatusMessage = LocalizationManager.Instance.T("copyComplete", copied, folderPath);
+            ShowToast(LocalizationManager.Instance.T("toastCopied", copied, Path.GetFileName(folderPath)));
         }
         finally
         {

@@ -93,9 +93,9 @@ public partial class MainWindowViewModel : ObservableObject
 
     private static DateTime GetFileDate(string path)
     {
-        // A failure yields DateTime.MinValue, which puts the file at the oldest end of a date
-        // sort.
-        try { return File.GetLastWriteTime(path); }
+        // Read in UTC like the stored FileModifiedUtc values it sorts among. A failure yields
+        // DateTime.MinValue, which puts the file at the oldest end of a date sort.
+        try { return File.GetLastWriteTimeUtc(path); }
         catch { return DateTime.MinValue; }
     }
 

@@ -415,6 +415,12 @@ public partial class MainWindowViewModel
         }
 
         newName = newName.Trim();
+        // A name the manager would refuse as a duplicate stops here, before any folder is moved.
+        if (manager.CustomCategories.Contains(newName))
+        {
+            StatusMessage = LocalizationManager.Instance.T("categoryExists", newName);
+            return;
+        }
 
         // Physically rename the folder first so files stay where the category points them.
         var libraryRoot = ResolveLibraryRoot();

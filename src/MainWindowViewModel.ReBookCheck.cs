@@ -62,6 +62,11 @@ namespace PDFOrganizerWindows
                                 RefreshFiles();
                                 RaiseCategoryCountsChanged();
                             }
+                            catch (Exception ex)
+                            {
+                                // A failed pass is logged and skipped, so the loop keeps polling.
+                                AppLogger.Error("ReBookCheck", ex);
+                            }
                             finally
                             {
                                 // Cleared in finally so a failed load cannot leave the flag set

@@ -97,7 +97,7 @@ public partial class FileCardView : UserControl
         _isDragging = false;
     }
 
-    private void StartDrag(PointerEventArgs e)
+    private async void StartDrag(PointerEventArgs e)
     {
         if (Vm is null)
         {
@@ -126,14 +126,17 @@ public partial class FileCardView : UserControl
         payload.Set(DataFormats.FileNames, paths);
         payload.Set(CustomDragFormat, true);
 
-        // The finally block pairs EndInternalDrag with BeginInternalDrag even if DoDragDrop
-        // throws.
+        // The drag is awaited, so the finally block runs once the drop is done; it pairs
+        // EndInternalDrag with BeginInternalDrag even if DoDragDrop throws, and clears the flags
+        // that a release taken by the drag loop never cleared.
         try
         {
-            DragDrop.DoDragDrop(e, payload, DragDropEffects.Copy | DragDropEffects.Move);
+            await DragDrop.DoDragDrop(e, payload, DragDropEffects.Copy | DragDropEffects.Move);
         }
         finally
         {
+            _isPointerPressed = false;
+            _isDragging = false;
             if (window?.DataContext is MainWindowViewModel vm2)
             {
                 vm2.EndInternalDrag();

@@ -50,8 +50,10 @@ namespace PDFOrganizerWindows.ViewModels
             if (pathChanged)
             {
                 // Clears the old image first so the card never shows the previous file's thumbnail
-                // while the new one loads.
+                // while the new one loads; the old image is disposed.
+                var previous = Thumbnail;
                 Thumbnail = null;
+                previous?.Dispose();
                 _loadedPath = file.Path;
                 // Started without awaiting; LoadThumbnailAsync catches its own failures, so the
                 // discarded task raises nothing.
@@ -135,10 +137,17 @@ namespace PDFOrganizerWindows.ViewModels
                 });
 
                 // If UpdateModel switched to another path in the meantime, this late result is
-                // dropped so it cannot overwrite the newer file's thumbnail.
+                // disposed so it cannot overwrite the newer file's thumbnail; a replaced one is
+                // disposed too.
                 if (bitmap != null && string.Equals(File.Path, sourcePath, StringComparison.OrdinalIgnoreCase))
                 {
+                    var previous = Thumbnail;
                     Thumbnail = bitmap;
+                    previous?.Dispose();
+                }
+                else
+                {
+                    bitmap?.Dispose();
                 }
             }
             catch

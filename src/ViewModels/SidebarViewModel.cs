@@ -148,9 +148,15 @@ namespace PDFOrganizerWindows.ViewModels
             if (SelectedCategory != null)
             {
                 // Looks the old selection up by name through each root's FindChild. If nothing
-                // matches, the selection is cleared; otherwise the old node object stays selected.
+                // matches, the selection is cleared; otherwise the matching node of the new tree
+                // becomes the selected and active one.
                 if (!FindNode(SelectedCategory.Name))
                     SelectedCategory = null;
+                else
+                {
+                    SelectedCategory = CategoryTree.Select(n => n.FindChild(SelectedCategory.Name)).First(n => n != null);
+                    SelectedCategory!.IsActive = true;
+                }
             }
         }
 

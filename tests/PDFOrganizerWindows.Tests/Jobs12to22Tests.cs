@@ -284,6 +284,16 @@ public class Jobs12to22Tests
         var gone = Pdfs.Write(Path.Combine(library, name), "beta");
         var (window, vm) = await Open(library);
 
+        // While the trash can't be made, nothing is recycled: the file stays listed, no toast.
+        Directory.Move(Directory.CreateDirectory(Trash).FullName, Trash + ".away");
+        File.WriteAllText(Trash, "");
+        vm.ToggleFileSelectionCommand.Execute(vm.Files.Single(f => f.Path == gone));
+        vm.DeleteSelectedCommand.Execute(null);
+        File.Delete(Trash);
+        Directory.Move(Trash + ".away", Trash);
+        Assert.Equal(2, vm.Files.Count);
+        Assert.True(File.Exists(gone) && vm.ToastMessage != T("toastDeleted"));
+
         vm.ToggleFileSelectionCommand.Execute(vm.Files.Single(f => f.Path == gone));
         vm.DeleteSelectedCommand.Execute(null);
 
@@ -333,6 +343,10 @@ public class Jobs12to22Tests
         await CopyToTarget();
         Assert.Equal(new[] { "a (1).pdf", "a.pdf", "b.pdf" }, Directory.GetFiles(target).Select(Path.GetFileName).Order());
         Assert.True(File.Exists(a));
+
+        File.Delete(Path.Combine(library, "b.pdf")); // gone from disk, still listed: its copy fails
+        await CopyToTarget();
+        Assert.Equal(T("copyComplete", 1, target), vm.StatusMessage);
         window.Close();
     }
 }

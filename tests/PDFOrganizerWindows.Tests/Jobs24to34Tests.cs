@@ -161,13 +161,19 @@ public class Jobs24to34Tests
     {
         var library = TestApp.NewFolder("rename");
         var file = Pdfs.Write(Path.Combine(library, "Alpha", "Sub", "a.pdf"), "x");
+        var taken = Pdfs.Write(Path.Combine(library, "Taken", "t.pdf"), "y");
         new NeedsReviewStore().SetNeedsReview(true, "LowConfidence", file);
         var (window, vm) = await Open(library, ("Sub", "Alpha"));
+
+        // A name another category has is refused before any folder moves.
+        await Answer(vm.RenameCategoryCommand.ExecuteAsync("Alpha"), "Taken");
+        Assert.Equal(T("categoryExists", "Taken"), vm.StatusMessage);
+        Assert.True(File.Exists(file) && Directory.GetFiles(Path.GetDirectoryName(taken)!).Length == 1);
 
         await Answer(vm.RenameCategoryCommand.ExecuteAsync("Alpha"), "Beta");
 
         var moved = Path.Combine(library, "Beta", "Sub", "a.pdf");
-        Assert.Equal(new[] { "Beta" }, Directory.GetDirectories(library).Select(Path.GetFileName));
+        Assert.Equal(new[] { "Beta", "Taken" }, Directory.GetDirectories(library).Select(Path.GetFileName).Order());
         Assert.True(new NeedsReviewStore().NeedsReview(moved));
         Assert.False(new NeedsReviewStore().NeedsReview(file));
         Assert.Equal(T("categoryRenamed", "Beta"), vm.StatusMessage);
