@@ -47,6 +47,9 @@ public class CustomCategoryManager
     /// </summary>
     public Dictionary<string, List<string>> HiddenBuiltInSubcategories { get; set; } = new();
 
+    // Set when the settings file exists but could not be read, so Save does not write over it.
+    private bool _unreadable;
+
     public static CustomCategoryManager Load()
     {
         try
@@ -65,9 +68,12 @@ public class CustomCategoryManager
                 return manager;
             }
         }
-        catch { }
-        // Any read or parse failure lands here with empty settings; the file on disk is left alone
-        // until the next Save, which then writes the empty state over it.
+        catch
+        {
+            // A read or parse failure gives empty settings marked unreadable, so the file on disk
+            // is left alone and no Save writes the empty state over it.
+            return new CustomCategoryManager { _unreadable = true };
+        }
         return new CustomCategoryManager();
     }
 
@@ -107,6 +113,7 @@ public class CustomCategoryManager
 
     public void Save()
     {
+        if (_unreadable) return;
         try
         {
             Directory.CreateDirectory(SaveDirectory);
@@ -137,8 +144,9 @@ public class CustomCategoryManager
     {
         if (!CustomCategories.Remove(name))
             return false;
-        // Its subcategory list is removed along with it.
+        // Its subcategory list and icon are removed along with it.
         CustomSubcategories.Remove(name);
+        CategoryIcons.Remove(name);
         Save();
         return true;
     }

@@ -45,7 +45,7 @@ namespace PDFOrganizerWindows.Services
                 // separately.
                 dict[path] = (date.ToUniversalTime() - DateTime.UnixEpoch).TotalSeconds;
                 // LoadAll returns the cached dictionary itself, so the change is already in memory
-                // even if writing the file fails.
+                // even if writing the file fails; a file that could not be read is not cached.
                 Save(dict);
             }
         }
@@ -86,7 +86,8 @@ namespace PDFOrganizerWindows.Services
         private Dictionary<string, double> LoadAll()
         {
             // A missing, unreadable or malformed file, or JSON null, all yield an empty dictionary
-            // and never an exception.
+            // and never an exception. Only a missing file's is cached, so an unreadable or malformed
+            // file is read again by the next call and Save leaves it in place.
             if (_cache != null) return _cache;
             try
             {
@@ -94,12 +95,14 @@ namespace PDFOrganizerWindows.Services
                 var json = File.ReadAllText(StoragePath);
                 _cache = JsonSerializer.Deserialize<Dictionary<string, double>>(json) ?? new();
             }
-            catch { _cache = new(); }
+            catch { return new(); }
             return _cache;
         }
 
         private void Save(Dictionary<string, double> data)
         {
+            // Nothing is written over a file that could not be read.
+            if (_cache == null) return;
             try
             {
                 var json = JsonSerializer.Serialize(data, new JsonSerializerOptions { WriteIndented = true });

@@ -633,8 +633,9 @@ public class AiClassifierService : IAiClassifierService
     {
         /// <summary>
         /// Numbers are returned as read, without clamping. Strings have commas turned into dots and
-        /// a trailing percent sign removed, are parsed with the invariant culture, and are clamped
-        /// to 0–1; for example, 0,85 becomes 0.85. A null token or an unparsable string gives 0.
+        /// a trailing percent sign removed (the value then divided by 100), are parsed with the
+        /// invariant culture, and are clamped to 0–1; for example, 0,85 and 85% both become 0.85.
+        /// A null token or an unparsable string gives 0.
         /// </summary>
         public override double Read(ref Utf8JsonReader reader, Type typeToConvert, JsonSerializerOptions options)
         {
@@ -643,9 +644,10 @@ public class AiClassifierService : IAiClassifierService
             if (reader.TokenType == JsonTokenType.String)
             {
                 var raw = reader.GetString()?.Trim();
+                var percent = raw != null && raw.EndsWith('%');
                 if (raw != null) raw = raw.Replace(',', '.').TrimEnd('%');
                 if (double.TryParse(raw, NumberStyles.Float, CultureInfo.InvariantCulture, out var v))
-                    return Math.Clamp(v, 0, 1);
+                    return Math.Clamp(percent ? v / 100 : v, 0, 1);
             }
             return 0;
         }
@@ -844,7 +846,7 @@ public class AiClassifierService : IAiClassifierService
                     // retryable status throws at once. With attempt at 3 the catch filter no
                     // longer applies, and the exception reaches ProcessFileAsync.
                     if (attempt >= 3)
-                        throw new Exception(DescribeFailure("Gemini", 0, "лимит повторов превышен"));
+                        throw new Exception(DescribeFailure("Gemini", (int)response.StatusCode, "лимит повторов превышен"));
 
                     // Проверяем заголовок Retry-After если сервер его прислал
                     if (response.Headers.TryGetValues("Retry-After", out var retryVals) && 

@@ -86,8 +86,8 @@ namespace PDFOrganizerWindows.Services
         }
 
         /// <summary>
-        /// A missing, unreadable or malformed file yields an empty map, and the next Save writes
-        /// that map over the old file.
+        /// A missing file yields an empty map. An unreadable or malformed one yields an empty map
+        /// that is not cached, so the next call reads the file again and Save leaves it in place.
         /// </summary>
         private Dictionary<string, string> LoadAll()
         {
@@ -105,13 +105,15 @@ namespace PDFOrganizerWindows.Services
             }
             catch
             {
-                _cache = new Dictionary<string, string>();
+                return new Dictionary<string, string>();
             }
             return _cache;
         }
 
         private void Save(Dictionary<string, string> data)
         {
+            // Nothing is written over a file that could not be read.
+            if (_cache == null) return;
             try
             {
                 var options = new JsonSerializerOptions { WriteIndented = true };

@@ -96,7 +96,8 @@ namespace PDFOrganizerWindows.Services
         }
 
         /// <summary>
-        /// A missing, unreadable or malformed file gives an empty map.
+        /// A missing, unreadable or malformed file gives an empty map; only a missing file's is
+        /// cached, so an unreadable one is read again next time and Save leaves it in place.
         /// </summary>
         private Dictionary<string, int> LoadAll()
         {
@@ -114,13 +115,15 @@ namespace PDFOrganizerWindows.Services
             }
             catch
             {
-                _cache = new Dictionary<string, int>();
+                return new Dictionary<string, int>();
             }
             return _cache;
         }
 
         private void Save(Dictionary<string, int> data)
         {
+            // Nothing is written over a file that could not be read.
+            if (_cache == null) return;
             try
             {
                 var options = new JsonSerializerOptions { WriteIndented = true };

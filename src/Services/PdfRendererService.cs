@@ -51,6 +51,10 @@ namespace PDFOrganizerWindows.Services
             if (pngs.Count == 0)
                 pngs = RenderPagesWithGhostscript(pdfPath, pages, tmpDir);
 
+            // A folder with no page in it is removed here; the caller removes one it gets pages
+            // from once it has read them.
+            if (pngs.Count == 0)
+                try { Directory.Delete(tmpDir, recursive: true); } catch { }
             return pngs;
         }
 
@@ -120,18 +124,19 @@ namespace PDFOrganizerWindows.Services
                 try
                 {
                     using var proc = Process.Start(psi);
-                    // Waits up to 20 seconds per run. A process still running is disposed without
-                    // being killed, and start errors are ignored.
-                    proc?.WaitForExit(20000);
+                    // Waits up to 20 seconds per run. A process still running then is killed, and
+                    // start errors are ignored.
+                    if (proc != null && !proc.WaitForExit(20000))
+                        proc.Kill(entireProcessTree: true);
                 }
                 catch
                 {
                 }
             }
 
-            // Returns every PNG in the folder sorted by name, so page order follows the
-            // zero-padded file names.
-            return Directory.EnumerateFiles(tmpDir, "*.png").OrderBy(n => n).ToList();
+            // Returns every Ghostscript PNG in the folder sorted by name, so page order follows the
+            // zero-padded file names; a PdfPig page file left by a failed render is not among them.
+            return Directory.EnumerateFiles(tmpDir, "gs-*.png").OrderBy(n => n).ToList();
         }
 
         /// <summary>

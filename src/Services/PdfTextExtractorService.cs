@@ -107,6 +107,9 @@ public class PdfTextExtractorService
                 }
                 if (ocrParts.Any())
                     combined = CollapseSpacedLettersPerLine(string.Join("\n", ocrParts));
+                // The rendered pages are read; their temp folder goes.
+                if (pngs.Any())
+                    try { Directory.Delete(Path.GetDirectoryName(pngs[0])!, recursive: true); } catch { }
             }
 
             result.CombinedText = combined;

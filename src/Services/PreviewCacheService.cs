@@ -58,11 +58,13 @@ public class PreviewCacheService
 
         lock (_lock)
         {
-            // A memory hit whose PNG has since been deleted returns null without rendering again.
+            // A memory hit whose PNG has since been deleted is dropped and rendered again below.
             if (_cache.TryGetValue(pdfPath, out var cachedFile) && cachedFile == key + ".png")
             {
                 string fullPath = Path.Combine(CacheDir, cachedFile);
-                return File.Exists(fullPath) ? fullPath : null;
+                if (File.Exists(fullPath))
+                    return fullPath;
+                _cache.Remove(pdfPath);
             }
 
             if (_failed.TryGetValue(pdfPath, out var failedKey) && failedKey == key)
@@ -118,6 +120,8 @@ public class PreviewCacheService
                 if (pngs.Count > 0 && File.Exists(pngs[0]))
                 {
                     File.Copy(pngs[0], thumbPath, overwrite: true);
+                    // The copy is kept; the render's temp folder goes.
+                    try { Directory.Delete(Path.GetDirectoryName(pngs[0])!, recursive: true); } catch { }
                     lock (_lock) { AddToMemoryCache(pdfPath, key); }
                     return thumbPath;
                 }

@@ -18,6 +18,8 @@ public class SettingsStore
 
     private readonly object _lock = new();
     private SettingsData _data;
+    // Set when the settings file exists but could not be read, so Save does not write over it.
+    private bool _unreadable;
 
     private static readonly string SaveDirectory = Path.Combine(
         Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PDFSort");
@@ -83,7 +85,8 @@ public class SettingsStore
 
     /// <summary>
     /// A missing file, any read or parse failure, a JSON null and a blank model all fall back to
-    /// the default model id; the other fields take their type defaults.
+    /// the default model id; the other fields take their type defaults. A read or parse failure
+    /// also marks the file unreadable, so it is kept as it is.
     /// </summary>
     private SettingsData Load()
     {
@@ -101,16 +104,18 @@ public class SettingsStore
         }
         catch
         {
+            _unreadable = true;
             return new SettingsData { OpenRouterModel = "meta-llama/llama-3.3-70b-instruct" };
         }
     }
 
     /// <summary>
     /// Write errors are swallowed, so the in-memory value stays changed while the file keeps its
-    /// old content until the next successful save.
+    /// old content until the next successful save. A file that could not be read is not written.
     /// </summary>
     private void Save()
     {
+        if (_unreadable) return;
         try
         {
             Directory.CreateDirectory(SaveDirectory);

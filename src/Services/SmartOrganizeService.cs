@@ -156,9 +156,10 @@ public class SmartOrganizeService : ISmartOrganizeService
             catch { /* skip drives that are not accessible */ }
         }
 
-        // Paths under the destination folder are excluded by a case-insensitive prefix test, and a
-        // path reported twice is kept only once.
-        var destinationFull = Path.GetFullPath(destinationFolder);
+        // Paths under the destination folder are excluded by a case-insensitive prefix test that
+        // ends in a separator, so a sibling folder whose name starts alike is kept; a path
+        // reported twice is kept only once.
+        var destinationFull = Path.TrimEndingDirectorySeparator(Path.GetFullPath(destinationFolder)) + Path.DirectorySeparatorChar;
         return result
             .Where(p => !p.StartsWith(destinationFull, StringComparison.OrdinalIgnoreCase))
             .Distinct(StringComparer.OrdinalIgnoreCase)
@@ -218,6 +219,7 @@ public class SmartOrganizeService : ISmartOrganizeService
         name = name.Trim();
         foreach (var c in Path.GetInvalidFileNameChars())
             name = name.Replace(c, '-');
-        return string.IsNullOrWhiteSpace(name) ? "PDF" : name.Trim('-');
+        name = name.Trim('-');
+        return string.IsNullOrWhiteSpace(name) ? "PDF" : name;
     }
 }

@@ -13,6 +13,36 @@ public class LibraryTests
         "INVOICE No. 2024-117", "Payment due within 30 days.", "Invoice total 1,250.00 EUR incl. tax.",
     };
 
+    [Fact]
+    public void A_stored_file_that_cannot_be_read_is_kept_and_not_overwritten_by_the_next_change()
+    {
+        var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PDFSort");
+        void Unreadable(string name, Action change, Type? cached = null)
+        {
+            var path = Path.Combine(folder, name);
+            var saved = File.Exists(path) ? File.ReadAllText(path) : null;
+            // A store that keeps its map for the process reads the file afresh, as at a start.
+            var cache = cached?.GetField("_cache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            File.WriteAllText(path, "{ \"one\": broken");
+            cache?.SetValue(null, null);
+            try
+            {
+                change();
+                Assert.Equal("{ \"one\": broken", File.ReadAllText(path));
+            }
+            finally
+            {
+                if (saved is null) File.Delete(path); else File.WriteAllText(path, saved);
+                cache?.SetValue(null, null);
+            }
+        }
+
+        Unreadable("settings.json", () => new SettingsStore().Theme = ThemeMode.Dark);
+        Unreadable("custom_categories.json", () => CustomCategoryManager.Load().AddCustomCategory("Kept"));
+        Unreadable("needs_review.json", () => new NeedsReviewStore().SetNeedsReview(true, "x", "/kept.pdf"), typeof(NeedsReviewStore));
+        Unreadable("added_dates.json", () => new AddedDateStore().SetAddedDate("/kept.pdf", DateTime.Now), typeof(AddedDateStore));
+    }
+
     [AvaloniaFact]
     public async Task Mark_as_reviewed_stays_cleared_after_the_activation_reload()
     {

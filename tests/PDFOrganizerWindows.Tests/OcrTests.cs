@@ -11,10 +11,14 @@ public class OcrTests
     public void Scanned_pdf_text_is_read_by_ocr()
     {
         var scan = Pdfs.WriteScan(Path.Combine(TestApp.NewFolder("ocr"), "scan.pdf"), "MARMALADE");
+        var renders = Path.Combine(Path.GetTempPath(), "pdf_render");
+        string[] Renders() => Directory.Exists(renders) ? Directory.GetDirectories(renders) : Array.Empty<string>();
+        var before = Renders();
 
         var text = new PdfTextExtractorService().ExtractSearchableText(scan);
 
         Assert.Contains("MARMALADE", text, StringComparison.OrdinalIgnoreCase);
+        Assert.Empty(Renders().Except(before)); // the rendered pages' temp folder is gone
     }
 
     [Fact]
