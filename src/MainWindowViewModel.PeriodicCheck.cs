@@ -19,7 +19,7 @@ using PDFOrganizerWindows.Services;
 namespace PDFOrganizerWindows
 {
     /// <summary>
-    /// ReBookCheck - Scheduler kiểm tra định kỳ.
+    /// PeriodicCheck - Scheduler kiểm tra định kỳ.
     /// </summary>
     public partial class MainWindowViewModel
     {
@@ -65,7 +65,7 @@ namespace PDFOrganizerWindows
                             catch (Exception ex)
                             {
                                 // A failed pass is logged and skipped, so the loop keeps polling.
-                                AppLogger.Error("ReBookCheck", ex);
+                                AppLogger.Error("PeriodicCheck", ex);
                             }
                             finally
                             {
