@@ -136,8 +136,8 @@ namespace PDFOrganizerWindows {
 
             Styles.Add(new Style(x => x.OfType<ToggleButton>().Class("nav-item")) {
                 Setters = {
-                    new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(16777215U)),
-                    new Setter(TemplatedControl.BorderBrushProperty, new ImmutableSolidColorBrush(16777215U)),
+                    new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent)),
+                    new Setter(TemplatedControl.BorderBrushProperty, new ImmutableSolidColorBrush(Colors.Transparent)),
                     new Setter(TemplatedControl.BorderThicknessProperty, new Thickness(0)),
                     new Setter(TemplatedControl.PaddingProperty, new Thickness(12, 6)),
                     new Setter(TemplatedControl.CornerRadiusProperty, new CornerRadius(12)),
@@ -181,7 +181,7 @@ namespace PDFOrganizerWindows {
 
             Styles.Add(new Style(x => x.OfType<Border>().Class("pill-new")) {
                 Setters = {
-                    new Setter(Border.BackgroundProperty, new ImmutableSolidColorBrush(4284328447U)),
+                    new Setter(Border.BackgroundProperty, new ImmutableSolidColorBrush(0xFF5DA9FFU)),
                     new Setter(Border.CornerRadiusProperty, new CornerRadius(8)),
                     new Setter(Decorator.PaddingProperty, new Thickness(6, 2)),
                     new Setter(Layoutable.HorizontalAlignmentProperty, HorizontalAlignment.Left),
@@ -190,7 +190,7 @@ namespace PDFOrganizerWindows {
 
             Styles.Add(new Style(x => x.OfType<TextBlock>().Class("pill-text")) {
                 Setters = {
-                    new Setter(TextBlock.ForegroundProperty, new ImmutableSolidColorBrush(4294967295U)),
+                    new Setter(TextBlock.ForegroundProperty, new ImmutableSolidColorBrush(Colors.White)),
                     new Setter(TextBlock.FontSizeProperty, 11.0),
                     new Setter(TextBlock.FontWeightProperty, FontWeight.Bold),
                 }
@@ -262,7 +262,7 @@ namespace PDFOrganizerWindows {
 
             Styles.Add(new Style(x => x.OfType<Border>().Class("pill-review")) {
                 Setters = {
-                    new Setter(Border.BackgroundProperty, new ImmutableSolidColorBrush(4293212469U)),
+                    new Setter(Border.BackgroundProperty, new ImmutableSolidColorBrush(0xFFE53935U)),
                     new Setter(Border.CornerRadiusProperty, new CornerRadius(8)),
                     new Setter(Decorator.PaddingProperty, new Thickness(6, 2)),
                     new Setter(Layoutable.HorizontalAlignmentProperty, HorizontalAlignment.Left),
@@ -271,7 +271,7 @@ namespace PDFOrganizerWindows {
 
             Styles.Add(new Style(x => x.OfType<ToggleButton>().Class("segment")) {
                 Setters = {
-                    new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(16777215U)),
+                    new Setter(TemplatedControl.BackgroundProperty, new ImmutableSolidColorBrush(Colors.Transparent)),
                     Dynamic(TemplatedControl.BorderBrushProperty, "BrushBorder"),
                     new Setter(TemplatedControl.BorderThicknessProperty, new Thickness(1)),
                     new Setter(TemplatedControl.CornerRadiusProperty, new CornerRadius(8)),
@@ -384,107 +384,107 @@ namespace PDFOrganizerWindows {
         
         private static ResourceDictionary CreateDarkBrushes() {
             var dark = new ResourceDictionary();
-            dark.Add("BrushBackground", new ImmutableSolidColorBrush(4280888349U));
-            dark.Add("BrushPanel", new ImmutableSolidColorBrush(4282596174U));
-            dark.Add("BrushPanelAlt", new ImmutableSolidColorBrush(4283803964U));
-            dark.Add("BrushBorder", new ImmutableSolidColorBrush(4281737803U));
-            dark.Add("BrushSidebar", new ImmutableSolidColorBrush(4281208924U));
-            dark.Add("BrushWindow", new ImmutableSolidColorBrush(4279240238U));
-            dark.Add("BrushCard", new ImmutableSolidColorBrush(4281670683U));
-            dark.Add("BrushCardSelected", new ImmutableSolidColorBrush(4282004784U));
-            dark.Add("BrushInput", new ImmutableSolidColorBrush(4281208924U));
-            dark.Add("BrushBtnHover", new ImmutableSolidColorBrush(4282072393U));
-            dark.Add("BrushBtnPressed", new ImmutableSolidColorBrush(4282400363U));
-            dark.Add("BrushNavHover", new ImmutableSolidColorBrush(4280956999U));
-            dark.Add("BrushNavActive", new ImmutableSolidColorBrush(4281670683U));
-            dark.Add("BrushBadgeBg", new ImmutableSolidColorBrush(4284328447U));
-            dark.Add("BrushStatCard", new ImmutableSolidColorBrush(4282005300U));
-            dark.Add("BrushDocCard", new ImmutableSolidColorBrush(4282203168U));
-            dark.Add("BrushMainCard", new ImmutableSolidColorBrush(4279045201U));
-            dark.Add("BrushPreview", new ImmutableSolidColorBrush(4283012161U));
-            dark.Add("BrushPreviewHost", new ImmutableSolidColorBrush(4283470661U));
-            dark.Add("BrushPreviewInner", new ImmutableSolidColorBrush(2154186053U));
-            dark.Add("BrushOverlay", new ImmutableSolidColorBrush(572662306U));
-            dark.Add("BrushOverlayText", new ImmutableSolidColorBrush(4289375999U));
-            dark.Add("BrushOverlayChip", new ImmutableSolidColorBrush(1979305189U));
-            dark.Add("BrushOverlayChipText", new ImmutableSolidColorBrush(572662306U));
-            dark.Add("BrushToast", new ImmutableSolidColorBrush(4281406242U));
-            dark.Add("BrushPathButton", new ImmutableSolidColorBrush(4281406242U));
-            dark.Add("BrushPathButtonText", new ImmutableSolidColorBrush(4282990251U));
-            dark.Add("BrushPathButtonHover", new ImmutableSolidColorBrush(4281603419U));
-            dark.Add("BrushPathButtonPressed", new ImmutableSolidColorBrush(4283012161U));
-            dark.Add("BrushSettingsHeader", new ImmutableSolidColorBrush(4285957334U));
-            dark.Add("BrushAccentGreen", new ImmutableSolidColorBrush(4278346054U));
-            dark.Add("BrushAccentPurple", new ImmutableSolidColorBrush(4283673096U));
-            dark.Add("BrushAccentBlue", new ImmutableSolidColorBrush(4278219226U));
-            dark.Add("BrushAccentOrange", new ImmutableSolidColorBrush(4294432558U));
-            dark.Add("BrushAccentYellow", new ImmutableSolidColorBrush(4294959532U));
-            dark.Add("BrushAccentGreenStrong", new ImmutableSolidColorBrush(4280794725U));
-            dark.Add("BrushAccentGreenHover", new ImmutableSolidColorBrush(4281797449U));
-            dark.Add("BrushTextPrimary", new ImmutableSolidColorBrush(4294178045U));
-            dark.Add("BrushTextSecondary", new ImmutableSolidColorBrush(4284507531U));
-            dark.Add("BrushTextMuted", new ImmutableSolidColorBrush(4286150327U));
-            dark.Add("BrushTextOnAccent", new ImmutableSolidColorBrush(4278348299U));
-            dark.Add("BrushAccent", new ImmutableSolidColorBrush(4278232716U));
-            dark.Add("BrushAccentHover", new ImmutableSolidColorBrush(4280991403U));
-            dark.Add("BrushAccentLight", new ImmutableSolidColorBrush(855680652U));
-            dark.Add("BrushBorderStrong", new ImmutableSolidColorBrush(4283782506U));
-            dark.Add("BrushCardHover", new ImmutableSolidColorBrush(4281479740U));
-            dark.Add("BrushTextCaption", new ImmutableSolidColorBrush(4288190112U));
-            dark.Add("BrushThumb", new ImmutableSolidColorBrush(4283058776U));
+            dark.Add("BrushBackground", new ImmutableSolidColorBrush(0xFF292C1DU));
+            dark.Add("BrushPanel", new ImmutableSolidColorBrush(0xFF433B4EU));
+            dark.Add("BrushPanelAlt", new ImmutableSolidColorBrush(0xFF55A93CU));
+            dark.Add("BrushBorder", new ImmutableSolidColorBrush(0xFF36224BU));
+            dark.Add("BrushSidebar", new ImmutableSolidColorBrush(0xFF2E105CU));
+            dark.Add("BrushWindow", new ImmutableSolidColorBrush(0xFF10062EU));
+            dark.Add("BrushCard", new ImmutableSolidColorBrush(0xFF351C1BU));
+            dark.Add("BrushCardSelected", new ImmutableSolidColorBrush(0xFF3A3530U));
+            dark.Add("BrushInput", new ImmutableSolidColorBrush(0xFF2E105CU));
+            dark.Add("BrushBtnHover", new ImmutableSolidColorBrush(0xFF3B3D49U));
+            dark.Add("BrushBtnPressed", new ImmutableSolidColorBrush(0xFF403E6BU));
+            dark.Add("BrushNavHover", new ImmutableSolidColorBrush(0xFF2A3847U));
+            dark.Add("BrushNavActive", new ImmutableSolidColorBrush(0xFF351C1BU));
+            dark.Add("BrushBadgeBg", new ImmutableSolidColorBrush(0xFF5DA9FFU));
+            dark.Add("BrushStatCard", new ImmutableSolidColorBrush(0xFF3A3734U));
+            dark.Add("BrushDocCard", new ImmutableSolidColorBrush(0xFF3D3C20U));
+            dark.Add("BrushMainCard", new ImmutableSolidColorBrush(0xFF0D0C51U));
+            dark.Add("BrushPreview", new ImmutableSolidColorBrush(0xFF499441U));
+            dark.Add("BrushPreviewHost", new ImmutableSolidColorBrush(0xFF509345U));
+            dark.Add("BrushPreviewInner", new ImmutableSolidColorBrush(0x80664545U));
+            dark.Add("BrushOverlay", new ImmutableSolidColorBrush(0x22222222U));
+            dark.Add("BrushOverlayText", new ImmutableSolidColorBrush(0xFFAAAEFFU));
+            dark.Add("BrushOverlayChip", new ImmutableSolidColorBrush(0x75F9CCE5U));
+            dark.Add("BrushOverlayChipText", new ImmutableSolidColorBrush(0x22222222U));
+            dark.Add("BrushToast", new ImmutableSolidColorBrush(0xFF311322U));
+            dark.Add("BrushPathButton", new ImmutableSolidColorBrush(0xFF311322U));
+            dark.Add("BrushPathButtonText", new ImmutableSolidColorBrush(0xFF493EABU));
+            dark.Add("BrushPathButtonHover", new ImmutableSolidColorBrush(0xFF34155BU));
+            dark.Add("BrushPathButtonPressed", new ImmutableSolidColorBrush(0xFF499441U));
+            dark.Add("BrushSettingsHeader", new ImmutableSolidColorBrush(0xFF7684D6U));
+            dark.Add("BrushAccentGreen", new ImmutableSolidColorBrush(0xFF026146U));
+            dark.Add("BrushAccentPurple", new ImmutableSolidColorBrush(0xFF53AA08U));
+            dark.Add("BrushAccentBlue", new ImmutableSolidColorBrush(0xFF0071DAU));
+            dark.Add("BrushAccentOrange", new ImmutableSolidColorBrush(0xFFF7D72EU));
+            dark.Add("BrushAccentYellow", new ImmutableSolidColorBrush(0xFFFFE1ACU));
+            dark.Add("BrushAccentGreenStrong", new ImmutableSolidColorBrush(0xFF27BE65U));
+            dark.Add("BrushAccentGreenHover", new ImmutableSolidColorBrush(0xFF370B49U));
+            dark.Add("BrushTextPrimary", new ImmutableSolidColorBrush(0xFFF3F4FDU));
+            dark.Add("BrushTextSecondary", new ImmutableSolidColorBrush(0xFF60658BU));
+            dark.Add("BrushTextMuted", new ImmutableSolidColorBrush(0xFF7976B7U));
+            dark.Add("BrushTextOnAccent", new ImmutableSolidColorBrush(0xFF026A0BU));
+            dark.Add("BrushAccent", new ImmutableSolidColorBrush(0xFF00A68CU));
+            dark.Add("BrushAccentHover", new ImmutableSolidColorBrush(0xFF2ABEABU));
+            dark.Add("BrushAccentLight", new ImmutableSolidColorBrush(0x3300A68CU));
+            dark.Add("BrushBorderStrong", new ImmutableSolidColorBrush(0xFF55556AU));
+            dark.Add("BrushCardHover", new ImmutableSolidColorBrush(0xFF32323CU));
+            dark.Add("BrushTextCaption", new ImmutableSolidColorBrush(0xFF9896A0U));
+            dark.Add("BrushThumb", new ImmutableSolidColorBrush(0xFF4A4A58U));
             return dark;
         }
         
         private static ResourceDictionary CreateLightBrushes() {
             var light = new ResourceDictionary();
-            light.Add("BrushBackground", new ImmutableSolidColorBrush(4293324019U));
-            light.Add("BrushPanel", new ImmutableSolidColorBrush(4293847536U));
-            light.Add("BrushPanelAlt", new ImmutableSolidColorBrush(4294897645U));
-            light.Add("BrushBorder", new ImmutableSolidColorBrush(4293921213U));
-            light.Add("BrushSidebar", new ImmutableSolidColorBrush(4294175215U));
-            light.Add("BrushWindow", new ImmutableSolidColorBrush(4294506488U));
-            light.Add("BrushCard", new ImmutableSolidColorBrush(4294768640U));
-            light.Add("BrushCardSelected", new ImmutableSolidColorBrush(4293458672U));
-            light.Add("BrushInput", new ImmutableSolidColorBrush(4294768640U));
-            light.Add("BrushBtnHover", new ImmutableSolidColorBrush(4293326061U));
-            light.Add("BrushBtnPressed", new ImmutableSolidColorBrush(4294897645U));
-            light.Add("BrushNavHover", new ImmutableSolidColorBrush(4294045903U));
-            light.Add("BrushNavActive", new ImmutableSolidColorBrush(4293921213U));
-            light.Add("BrushBadgeBg", new ImmutableSolidColorBrush(4293456835U));
-            light.Add("BrushStatCard", new ImmutableSolidColorBrush(4294768640U));
-            light.Add("BrushDocCard", new ImmutableSolidColorBrush(4294506488U));
-            light.Add("BrushMainCard", new ImmutableSolidColorBrush(4293717216U));
-            light.Add("BrushPreview", new ImmutableSolidColorBrush(4293324019U));
-            light.Add("BrushPreviewHost", new ImmutableSolidColorBrush(4291281373U));
-            light.Add("BrushPreviewInner", new ImmutableSolidColorBrush(4294505951U));
-            light.Add("BrushOverlay", new ImmutableSolidColorBrush(3170453102U));
-            light.Add("BrushOverlayText", new ImmutableSolidColorBrush(4280693303U));
-            light.Add("BrushOverlayChip", new ImmutableSolidColorBrush(3508871802U));
-            light.Add("BrushOverlayChipText", new ImmutableSolidColorBrush(4280693303U));
-            light.Add("BrushToast", new ImmutableSolidColorBrush(4293977556U));
-            light.Add("BrushPathButton", new ImmutableSolidColorBrush(671505913U));
-            light.Add("BrushPathButtonText", new ImmutableSolidColorBrush(4280231040U));
-            light.Add("BrushPathButtonHover", new ImmutableSolidColorBrush(687478548U));
-            light.Add("BrushPathButtonPressed", new ImmutableSolidColorBrush(687478548U));
-            light.Add("BrushSettingsHeader", new ImmutableSolidColorBrush(3106693279U));
-            light.Add("BrushAccentGreen", new ImmutableSolidColorBrush(4278346054U));
-            light.Add("BrushAccentPurple", new ImmutableSolidColorBrush(4283673096U));
-            light.Add("BrushAccentBlue", new ImmutableSolidColorBrush(4278219226U));
-            light.Add("BrushAccentOrange", new ImmutableSolidColorBrush(4294432558U));
-            light.Add("BrushAccentYellow", new ImmutableSolidColorBrush(4294959532U));
-            light.Add("BrushAccentGreenStrong", new ImmutableSolidColorBrush(4280794725U));
-            light.Add("BrushAccentGreenHover", new ImmutableSolidColorBrush(4281797449U));
-            light.Add("BrushTextPrimary", new ImmutableSolidColorBrush(4278348025U));
-            light.Add("BrushTextSecondary", new ImmutableSolidColorBrush(4282599249U));
-            light.Add("BrushTextMuted", new ImmutableSolidColorBrush(4285164929U));
-            light.Add("BrushTextOnAccent", new ImmutableSolidColorBrush(4278348025U));
-            light.Add("BrushAccent", new ImmutableSolidColorBrush(4278225262U));
-            light.Add("BrushAccentHover", new ImmutableSolidColorBrush(4278232716U));
-            light.Add("BrushAccentLight", new ImmutableSolidColorBrush(570460526U));
-            light.Add("BrushBorderStrong", new ImmutableSolidColorBrush(4290294440U));
-            light.Add("BrushCardHover", new ImmutableSolidColorBrush(4294111210U));
-            light.Add("BrushTextCaption", new ImmutableSolidColorBrush(4285229184U));
-            light.Add("BrushThumb", new ImmutableSolidColorBrush(4291347128U));
+            light.Add("BrushBackground", new ImmutableSolidColorBrush(0xFFE6ECF3U));
+            light.Add("BrushPanel", new ImmutableSolidColorBrush(0xFFEEE9F0U));
+            light.Add("BrushPanelAlt", new ImmutableSolidColorBrush(0xFFFEEFEDU));
+            light.Add("BrushBorder", new ImmutableSolidColorBrush(0xFFF009BDU));
+            light.Add("BrushSidebar", new ImmutableSolidColorBrush(0xFFF3E9EFU));
+            light.Add("BrushWindow", new ImmutableSolidColorBrush(0xFFF8F7F8U));
+            light.Add("BrushCard", new ImmutableSolidColorBrush(0xFFFCF800U));
+            light.Add("BrushCardSelected", new ImmutableSolidColorBrush(0xFFE8FAF0U));
+            light.Add("BrushInput", new ImmutableSolidColorBrush(0xFFFCF800U));
+            light.Add("BrushBtnHover", new ImmutableSolidColorBrush(0xFFE6F4EDU));
+            light.Add("BrushBtnPressed", new ImmutableSolidColorBrush(0xFFFEEFEDU));
+            light.Add("BrushNavHover", new ImmutableSolidColorBrush(0xFFF1F0CFU));
+            light.Add("BrushNavActive", new ImmutableSolidColorBrush(0xFFF009BDU));
+            light.Add("BrushBadgeBg", new ImmutableSolidColorBrush(0xFFE8F3C3U));
+            light.Add("BrushStatCard", new ImmutableSolidColorBrush(0xFFFCF800U));
+            light.Add("BrushDocCard", new ImmutableSolidColorBrush(0xFFF8F7F8U));
+            light.Add("BrushMainCard", new ImmutableSolidColorBrush(0xFFECECE0U));
+            light.Add("BrushPreview", new ImmutableSolidColorBrush(0xFFE6ECF3U));
+            light.Add("BrushPreviewHost", new ImmutableSolidColorBrush(0xFFC7C1DDU));
+            light.Add("BrushPreviewInner", new ImmutableSolidColorBrush(0xFFF8F5DFU));
+            light.Add("BrushOverlay", new ImmutableSolidColorBrush(0xBCF9466EU));
+            light.Add("BrushOverlayText", new ImmutableSolidColorBrush(0xFF263237U));
+            light.Add("BrushOverlayChip", new ImmutableSolidColorBrush(0xD125227AU));
+            light.Add("BrushOverlayChipText", new ImmutableSolidColorBrush(0xFF263237U));
+            light.Add("BrushToast", new ImmutableSolidColorBrush(0xFFF0E5D4U));
+            light.Add("BrushPathButton", new ImmutableSolidColorBrush(0x28065DF9U));
+            light.Add("BrushPathButtonText", new ImmutableSolidColorBrush(0xFF1F2480U));
+            light.Add("BrushPathButtonHover", new ImmutableSolidColorBrush(0x28FA1714U));
+            light.Add("BrushPathButtonPressed", new ImmutableSolidColorBrush(0x28FA1714U));
+            light.Add("BrushSettingsHeader", new ImmutableSolidColorBrush(0xB92C609FU));
+            light.Add("BrushAccentGreen", new ImmutableSolidColorBrush(0xFF026146U));
+            light.Add("BrushAccentPurple", new ImmutableSolidColorBrush(0xFF53AA08U));
+            light.Add("BrushAccentBlue", new ImmutableSolidColorBrush(0xFF0071DAU));
+            light.Add("BrushAccentOrange", new ImmutableSolidColorBrush(0xFFF7D72EU));
+            light.Add("BrushAccentYellow", new ImmutableSolidColorBrush(0xFFFFE1ACU));
+            light.Add("BrushAccentGreenStrong", new ImmutableSolidColorBrush(0xFF27BE65U));
+            light.Add("BrushAccentGreenHover", new ImmutableSolidColorBrush(0xFF370B49U));
+            light.Add("BrushTextPrimary", new ImmutableSolidColorBrush(0xFF0268F9U));
+            light.Add("BrushTextSecondary", new ImmutableSolidColorBrush(0xFF434751U));
+            light.Add("BrushTextMuted", new ImmutableSolidColorBrush(0xFF6A6D81U));
+            light.Add("BrushTextOnAccent", new ImmutableSolidColorBrush(0xFF0268F9U));
+            light.Add("BrushAccent", new ImmutableSolidColorBrush(0xFF00896EU));
+            light.Add("BrushAccentHover", new ImmutableSolidColorBrush(0xFF00A68CU));
+            light.Add("BrushAccentLight", new ImmutableSolidColorBrush(0x2200896EU));
+            light.Add("BrushBorderStrong", new ImmutableSolidColorBrush(0xFFB8B2A8U));
+            light.Add("BrushCardHover", new ImmutableSolidColorBrush(0xFFF2EFEAU));
+            light.Add("BrushTextCaption", new ImmutableSolidColorBrush(0xFF6B6880U));
+            light.Add("BrushThumb", new ImmutableSolidColorBrush(0xFFC8C2B8U));
             return light;
         }
     }
