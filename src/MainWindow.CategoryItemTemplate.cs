@@ -31,7 +31,7 @@ public partial class MainWindow : Window
         /// Returns a new StackPanel on every call, so each entry gets its own controls. The
         /// serviceProvider is passed on to child entries so they resolve resources the same way.
         /// </summary>
-        public static object Build(IServiceProvider serviceProvider)
+        public static Control Build(IServiceProvider? serviceProvider)
         {
             // resourceHost stays null if the provider is null, offers no IRootObjectProvider, or
             // its root is not an IResourceHost; FindConverter then falls back to
@@ -169,7 +169,7 @@ public partial class MainWindow : Window
             var childrenList = new ItemsControl
             {
                 Margin = new Thickness(24, 0, 0, 0),
-                ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)ChildCategoryItemTemplate.Build(serviceProvider))
+                ItemTemplate = new FuncDataTemplate<object>((_, _) => ChildCategoryItemTemplate.Build(serviceProvider))
             };
             childrenList.Bind(ItemsControl.ItemsSourceProperty, new Binding("Children"));
             // Child controls stay in the tree while collapsed; only their visibility follows

@@ -34,7 +34,7 @@ namespace PDFOrganizerWindows
         // Child entries under a category in the tree are built like subcategory entries.
         private static class ChildCategoryItemTemplate
         {
-            public static object Build(IServiceProvider serviceProvider) => BuildSubcategoryButton();
+            public static Control Build(IServiceProvider? serviceProvider) => BuildSubcategoryButton();
         }
 
         // Items panel that lays out its children horizontally and wraps.

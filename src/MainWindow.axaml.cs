@@ -16,6 +16,7 @@ using Avalonia.Input;
 using Avalonia.Interactivity;
 using Avalonia.Platform.Storage;
 using CommunityToolkit.Mvvm.Input;
+using PDFOrganizerWindows.Controls;
 using PDFOrganizerWindows.Models;
 using PDFOrganizerWindows.ViewModels;
 
@@ -29,7 +30,7 @@ public partial class MainWindow : Window
         SetWindowIcon();
 
         // The code-built item templates and panels of the tree, the AI tiles and the file cards.
-        CategoryTreeControl.ItemTemplate = new FuncDataTemplate<object>((_, _) => (Control)CategoryItemTemplate.Build(null!));
+        CategoryTreeControl.ItemTemplate = new FuncDataTemplate<object>((_, _) => CategoryItemTemplate.Build(null));
         AiStatsControl.ItemsPanel = HorizontalWrapPanelTemplate;
         AiStatsControl.ItemTemplate = new FuncDataTemplate<object>((_, _) => BuildCategoryTile());
         FileCards.ItemsPanel = new FuncTemplate<Panel?>(BuildFilesPanel);
@@ -128,7 +129,7 @@ public partial class MainWindow : Window
 
         var viewModel = DataContext as MainWindowViewModel;
         // Documents dragged out of the app's own lists must not be re-imported as new files.
-        if (e.Data.Contains("application/x-pdfsort-internal") ||
+        if (e.Data.Contains(FileCardView.CustomDragFormat) ||
             (viewModel?.HasInternalDrag == true))
         {
             return;
@@ -145,7 +146,7 @@ public partial class MainWindow : Window
 
     private void MainWindow_DragOver(object? sender, DragEventArgs e)
     {
-        var isInternalDrag = e.Data.Contains("application/x-pdfsort-internal") ||
+        var isInternalDrag = e.Data.Contains(FileCardView.CustomDragFormat) ||
                              (DataContext is MainWindowViewModel vm && vm.HasInternalDrag);
 
         // Example: an internal drag gives Move, Explorer files give Copy, and plain text gives
@@ -402,7 +403,7 @@ public partial class MainWindow : Window
         MainWindowViewModel? viewModel,
         DragEventArgs e)
     {
-        var isInternal = e.Data.Contains("application/x-pdfsort-internal") || (viewModel?.HasInternalDrag == true);
+        var isInternal = e.Data.Contains(FileCardView.CustomDragFormat) || (viewModel?.HasInternalDrag == true);
 
         // External drags that offer only FileNames get None here, even though the window handler
         // would show Copy.

@@ -19,7 +19,7 @@ using PDFOrganizerWindows.ViewModels;
 namespace PDFOrganizerWindows
 {
     /// <summary>
-    /// MainWindowViewModel (PARTIAL) - Core ViewModel cho ứng dụng PDF Organizer.
+    /// MainWindowViewModel - Core ViewModel cho ứng dụng PDF Organizer.
     /// </summary>
     public partial class MainWindowViewModel : ObservableObject
     {

@@ -99,9 +99,9 @@ namespace PDFOrganizerWindows
         }
 
         /// <summary>
-        /// OrganizeProgress is a pair: Item1 is shown as the number done and Item2 as the total.
+        /// OrganizeProgress is a pair: Done is shown as the number done and Total as the total.
         /// </summary>
-        public string OrganizeProgressText => $"{OrganizeProgress.Item1} / {OrganizeProgress.Item2}";
+        public string OrganizeProgressText => $"{OrganizeProgress.Done} / {OrganizeProgress.Total}";
 
         /// <summary>
         /// Both empty states need an empty Files list but differ by ScanState: Done means a scan
@@ -540,7 +540,6 @@ namespace PDFOrganizerWindows
             // the numeric value of CurrentLanguage, so the AllFolderNames arrays must follow that
             // enum's order.
             var desired = Enum.GetValues<PDFCategory>()
-                .Cast<PDFCategory>()
                 .Where(cat => cat != PDFCategory.Other)
                 .Select(cat =>
                 {

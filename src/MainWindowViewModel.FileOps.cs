@@ -46,7 +46,7 @@ namespace PDFOrganizerWindows
                         // while 10240 and 10300 bytes go on to a new name.
                         if (sourceLength == targetLength)
                         {
-                            ShowToast(LocalizationManager.Instance.T("fileAlreadyIn", new object[] { displayLabel }));
+                            ShowToast(LocalizationManager.Instance.T("fileAlreadyIn", displayLabel));
                             return false;
                         }
                     }
@@ -60,7 +60,7 @@ namespace PDFOrganizerWindows
                 // file's own location is refused before File.Move runs.
                 if (string.Equals(Path.GetFullPath(file.Path), Path.GetFullPath(targetPath), StringComparison.OrdinalIgnoreCase))
                 {
-                    ShowToast(LocalizationManager.Instance.T("fileAlreadyIn", new object[] { displayLabel }));
+                    ShowToast(LocalizationManager.Instance.T("fileAlreadyIn", displayLabel));
                     return false;
                 }
 
@@ -117,14 +117,14 @@ namespace PDFOrganizerWindows
                 RefreshCategoryTree();
                 RefreshFiles();
                 RaiseCategoryCountsChanged();
-                ShowToast(LocalizationManager.Instance.T("toastMoved", new object[] { displayLabel }));
+                ShowToast(LocalizationManager.Instance.T("toastMoved", displayLabel));
                 return true;
             }
             catch (Exception ex)
             {
                 // Exceptions from folder creation, the move or the metadata updates are reported
                 // through StatusMessage rather than a toast.
-                StatusMessage = LocalizationManager.Instance.T("errorMovingFile", new object[] { ex.Message });
+                StatusMessage = LocalizationManager.Instance.T("errorMovingFile", ex.Message);
                 return false;
             }
         }

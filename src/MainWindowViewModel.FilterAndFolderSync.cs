@@ -187,9 +187,9 @@ public partial class MainWindowViewModel : ObservableObject
                         if (cached.HasValue)
                         {
                             // A cached count over 30 queues the file unless it is already Tech
-                            // with subcategory 0. For example, a 45-page file already in Tech/0 is
-                            // skipped, but the same file in another category is moved.
-                            if (cached.Value > 30 && (file.Category != PDFCategory.Tech || (int)file.Subcategory != 0))
+                            // with subcategory None. For example, a 45-page file already in
+                            // Tech/None is skipped, but the same file in another category is moved.
+                            if (cached.Value > 30 && (file.Category != PDFCategory.Tech || file.Subcategory != PDFSubcategory.None))
                                 pending.Add((file, cached.Value));
                             // A cached file is never reopened, even when it is not queued.
                             continue;
@@ -283,7 +283,7 @@ public partial class MainWindowViewModel : ObservableObject
 
         var diskFolders = Directory.EnumerateDirectories(root)
             .Select(Path.GetFileName)
-            .Where(n => n != null)!
+            .Where(n => n != null)
             .Select(n => n!)
             .ToList();
 
@@ -315,9 +315,9 @@ public partial class MainWindowViewModel : ObservableObject
                 // or a folder name in any language, ignoring case) exists inside the category folder.
                 foreach (var sub in cat.Subcategories())
                 {
-                    var hasFolder = subFolders.FirstOrDefault(n => sub.MatchesFolder(n!));
+                    var subFolder = subFolders.FirstOrDefault(n => sub.MatchesFolder(n!));
 
-                    if (hasFolder == null)
+                    if (subFolder == null)
                         cm.HideBuiltInSubcategory(sub.ToString(), cat.ToString());
                     else
                         cm.UnhideBuiltInSubcategory(sub.ToString(), cat.ToString());
@@ -329,7 +329,7 @@ public partial class MainWindowViewModel : ObservableObject
                 var systemSubNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 foreach (var s in cat.Subcategories())
                 {
-                    systemSubNames.UnionWith(s.AllFolderNames().ToList());
+                    systemSubNames.UnionWith(s.AllFolderNames());
                     systemSubNames.Add(s.ToString());
                 }
 
@@ -356,7 +356,7 @@ public partial class MainWindowViewModel : ObservableObject
         foreach (var cat in Enum.GetValues<PDFCategory>())
         {
             if (cat == PDFCategory.Other) continue;
-            systemFolders.UnionWith(cat.AllFolderNames().ToList());
+            systemFolders.UnionWith(cat.AllFolderNames());
         }
 
         var foreignFolders = diskFolders.Where(n => !systemFolders.Contains(n)).ToList();

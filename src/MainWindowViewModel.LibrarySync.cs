@@ -677,10 +677,8 @@ public partial class MainWindowViewModel : ObservableObject
         if (file.Subcategory == PDFSubcategory.None)
             return categoryFolder;
 
-        var sub = file.Subcategory;
-
         // Use built-in subcategory
-        var subFolderName = sub.FolderName(lang);
+        var subFolderName = file.Subcategory.FolderName(lang);
         return Path.Combine(categoryFolder, subFolderName);
     }
 

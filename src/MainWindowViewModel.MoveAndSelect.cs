@@ -153,7 +153,6 @@ public partial class MainWindowViewModel : ObservableObject
     [RelayCommand]
     private async Task MoveSelectedToCustomSubcategory(string subcategoryName)
     {
-        var categoryName = subcategoryName;
         // The custom category viewed is the first choice of parent when it holds this subcategory;
         // otherwise the lookup below finds the parent.
         var parentCategoryName = SelectedCustomCategory is { } viewed
@@ -189,7 +188,7 @@ public partial class MainWindowViewModel : ObservableObject
         // Only the built-in branch shows a toast.
         if (!string.IsNullOrWhiteSpace(parentCategoryName))
         {
-            await MoveSelectedToCustomSubcategoryAsync(categoryName, parentCategoryName);
+            await MoveSelectedToCustomSubcategoryAsync(subcategoryName, parentCategoryName);
         }
         else if (builtInParent is not PDFCategory.Other)
         {
@@ -197,7 +196,7 @@ public partial class MainWindowViewModel : ObservableObject
             var moved = new List<PDFFileModel>();
             foreach (var file in SelectedFiles().ToList())
             {
-                if (await MoveFileToBuiltInCustomSubcategoryAsync(file, categoryName, builtInParent))
+                if (await MoveFileToBuiltInCustomSubcategoryAsync(file, subcategoryName, builtInParent))
                 {
                     count++;
                     moved.Add(file);
@@ -206,7 +205,7 @@ public partial class MainWindowViewModel : ObservableObject
             if (count > 0)
             {
                 ClearSelectionForFiles(moved);
-                ShowToast(LocalizationManager.Instance.T("toastMoved", categoryName));
+                ShowToast(LocalizationManager.Instance.T("toastMoved", subcategoryName));
             }
         }
     }
@@ -477,20 +476,20 @@ public partial class MainWindowViewModel : ObservableObject
     {
         // Fast path: when the card IDs already match the filtered list position by position, the
         // cards are only updated, so the collection raises no add, remove or move events.
-        var sameCount = FileCards.Count == filtered.Count;
-        if (sameCount)
+        var sameIds = FileCards.Count == filtered.Count;
+        if (sameIds)
         {
             for (var i = 0; i < filtered.Count; i++)
             {
                 if (FileCards[i].Id != filtered[i].Id)
                 {
-                    sameCount = false;
+                    sameIds = false;
                     break;
                 }
             }
         }
 
-        if (sameCount)
+        if (sameIds)
         {
             for (var i = 0; i < filtered.Count; i++)
             {
@@ -502,12 +501,12 @@ public partial class MainWindowViewModel : ObservableObject
         }
 
         // Состав карточек изменился: удаляем лишние, обновляем и переставляем существующие, добавляем новые.
-        var existingIds = new HashSet<Guid>(filtered.Select(f => f.Id));
+        var filteredIds = new HashSet<Guid>(filtered.Select(f => f.Id));
         // Removal runs backwards, so each RemoveAt leaves the indexes still to be visited
         // unchanged.
         for (var i = FileCards.Count - 1; i >= 0; i--)
         {
-            if (!existingIds.Contains(FileCards[i].Id))
+            if (!filteredIds.Contains(FileCards[i].Id))
                 FileCards.RemoveAt(i);
         }
         // This pass places each file at its position. For example, cards [A,B,C] and filtered

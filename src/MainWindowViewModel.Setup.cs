@@ -306,7 +306,7 @@ public partial class MainWindowViewModel : ObservableObject
                     if (!_isContentIndexing || ScanState is ScanState.Scanning || IsOrganizing) break;
 
                     var chunk = files.Skip(i).Take(chunkSize).ToList();
-                    int indexedOnUiChunk = 0;
+                    int indexedInChunk = 0;
 
                     foreach (var file in chunk)
                     {
@@ -325,7 +325,7 @@ public partial class MainWindowViewModel : ObservableObject
                                 // An exception while extracting or storing one file leaves that
                                 // file unindexed, and the loop moves on to the next file.
                                 _contentIndex.SetText(file.Path, text);
-                                if (!string.IsNullOrWhiteSpace(text)) indexedOnUiChunk++;
+                                if (!string.IsNullOrWhiteSpace(text)) indexedInChunk++;
                             }
                             catch
                             {
@@ -336,7 +336,7 @@ public partial class MainWindowViewModel : ObservableObject
                     // The list is refreshed only when this chunk produced non-blank text and a
                     // search is active, and RefreshFiles is sent to the UI thread through
                     // Dispatcher.
-                    if (indexedOnUiChunk > 0 && !string.IsNullOrWhiteSpace(SearchQuery))
+                    if (indexedInChunk > 0 && !string.IsNullOrWhiteSpace(SearchQuery))
                     {
                         await Dispatcher.UIThread.InvokeAsync(RefreshFiles);
                     }
@@ -582,20 +582,20 @@ public partial class MainWindowViewModel : ObservableObject
         {
             if (category == PDFCategory.Other) continue;
 
-            var oldFolderName = category.AllFolderNames()[(int)to];
-            var folderPath = FindLocalizedFolder(LibraryPath, category, oldFolderName);
+            var targetFolderName = category.AllFolderNames()[(int)to];
+            var folderPath = FindLocalizedFolder(LibraryPath, category, targetFolderName);
             if (folderPath is null) continue;
 
-            var newPath = Path.Combine(LibraryPath, oldFolderName);
+            var newPath = Path.Combine(LibraryPath, targetFolderName);
             RenameDirectory(folderPath, newPath, physicalPairs);
 
             foreach (var sub in category.Subcategories())
             {
-                var oldSubName = sub.AllFolderNames()[(int)to];
-                var subPath = FindLocalizedSubfolder(newPath, sub, oldSubName);
+                var targetSubName = sub.AllFolderNames()[(int)to];
+                var subPath = FindLocalizedSubfolder(newPath, sub, targetSubName);
                 if (subPath is null) continue;
 
-                RenameDirectory(subPath, Path.Combine(newPath, oldSubName), physicalPairs);
+                RenameDirectory(subPath, Path.Combine(newPath, targetSubName), physicalPairs);
             }
         }
 

@@ -187,7 +187,7 @@ public partial class MainWindowViewModel : ObservableObject
                 // compares files against the library's current contents and not against one loaded
                 // earlier.
                 _existingHashes.Clear();
-                foreach (var hash in _hashService.LibraryHashesAsync(libraryRoot))
+                foreach (var hash in _hashService.LibraryHashes(libraryRoot))
                 {
                     _existingHashes.Add(hash);
                 }

@@ -2,8 +2,6 @@
  * Maps each AIProvider value to a display name and a short status note, and treats any other value
  * as local classification.
  */
-using PDFOrganizerWindows.Models;
-
 namespace PDFOrganizerWindows.Models;
 
 public static class AIProviderExtensions

@@ -69,7 +69,7 @@ public record PDFFileModel
         ? "#9CA3AF" // neutral slate for user-defined categories
         : Category.ColorHex();
 
-    public string CategoryLabel => CustomCategoryName ?? PdfCategoryExtensions.AllFolderNames(Category)[(int)Services.LocalizationManager.Instance.CurrentLanguage];
+    public string CategoryLabel => CustomCategoryName ?? Category.FolderName();
 
     /// <summary>
     /// With a custom category, the label is the free-text SubcategoryName. Otherwise,
@@ -78,7 +78,7 @@ public record PDFFileModel
     public string SubcategoryLabel => CustomCategoryName is not null
         ? SubcategoryName ?? string.Empty
         : Subcategory != PDFSubcategory.None
-            ? PdfSubcategoryExtensions.AllFolderNames(Subcategory)[(int)Services.LocalizationManager.Instance.CurrentLanguage]
+            ? Subcategory.FolderName()
             : string.Empty;
 
     /// Classification source indicator: 🤖 OpenAI, ✨ Gemini, 🌐 OpenRouter, 🔤 local keyword.

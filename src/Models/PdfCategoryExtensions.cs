@@ -100,7 +100,7 @@ namespace PDFOrganizerWindows.Models
         /// <summary>
         /// Lists the PDFSubcategory values that belong to each category. Other and unlisted
         /// categories get an empty list, so callers must handle a category with no subcategories.
-        /// No subcategory appears under two categories here, and PDFSubcategory.Other is listed
+        /// No subcategory appears under two categories here, and PDFSubcategory.None is listed
         /// under none of them.
         /// </summary>
         public static IReadOnlyList<PDFSubcategory> Subcategories(this PDFCategory category) => category switch

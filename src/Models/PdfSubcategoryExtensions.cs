@@ -197,7 +197,7 @@ public static class PdfSubcategoryExtensions
         // None through a real match rather than through the fallback below. Each step rebuilds
         // that subcategory's folder-name array, so one lookup walks every subcategory and its four
         // names.
-        foreach (var sub in Enum.GetValues<PDFSubcategory>().Cast<PDFSubcategory>())
+        foreach (var sub in Enum.GetValues<PDFSubcategory>())
         {
             // The first match returns, and later subcategories are never checked.
             if (sub.MatchesFolder(folderName))
@@ -217,7 +217,7 @@ public static class PdfSubcategoryExtensions
         // itself lives in Subcategories and this method only searches it. Categories are tried in
         // ascending numeric order, and the first list that contains the subcategory wins. A
         // subcategory listed under two categories therefore belongs to the lower-valued one.
-        foreach (var cat in Enum.GetValues<PDFCategory>().Cast<PDFCategory>())
+        foreach (var cat in Enum.GetValues<PDFCategory>())
         {
             // Contains compares enum values for exact equality, so only the very same subcategory
             // value counts as a match.

@@ -325,7 +325,7 @@ public class AiClassifierService : IAiClassifierService
             // The file name is prepended so the local classifier still has words to match when the
             // text is empty. The result is labeled Local even when a provider was chosen.
             var (cat, sub, conf, review) = ClassificationHelpers.ClassifyWeighted(original.Name + " " + text, fileSize);
-            var localFile = file with
+            return file with
             {
                 Category = cat,
                 Subcategory = sub,
@@ -337,7 +337,6 @@ public class AiClassifierService : IAiClassifierService
                 IsAnalyzed = true,
                 ScanState = review ? ScanState.NeedsReview : ScanState.Done
             };
-            return localFile;
         }
         
         // AI КЛАССИФИКАЦИЯ
@@ -445,7 +444,7 @@ public class AiClassifierService : IAiClassifierService
             {
                 // AI вернул "Other" - fallback
                 var (cat, sub, conf, review) = ClassificationHelpers.ClassifyWeighted(original.Name + " " + text, fileSize);
-                var fallbackFile = file with
+                return file with
                 {
                     Category = cat,
                     Subcategory = sub,
@@ -457,13 +456,12 @@ public class AiClassifierService : IAiClassifierService
                     IsAnalyzed = true,
                     ScanState = review ? ScanState.NeedsReview : ScanState.Done
                 };
-                return fallbackFile;
             }
             else
             {
                 // Results from a model are never flagged for review, whatever the reported
                 // confidence; a reply with confidence 0.1 still ends as Done.
-                var aiFile = file with
+                return file with
                 {
                     Category = classifiedCategory,
                     Subcategory = classifiedSubcategory,
@@ -475,7 +473,6 @@ public class AiClassifierService : IAiClassifierService
                     IsAnalyzed = true,
                     ScanState = classifiedNeedsReview ? ScanState.NeedsReview : ScanState.Done
                 };
-                return aiFile;
             }
         }
         else
@@ -485,7 +482,7 @@ public class AiClassifierService : IAiClassifierService
             // A provider that was active but gave no usable result is labeled Fallback, while a
             // run without a provider is labeled Local.
             var localSource = provider == AIProvider.None ? ClassificationSource.Local : ClassificationSource.Fallback;
-            var localFile = file with
+            return file with
             {
                 Category = cat,
                 Subcategory = sub,
@@ -497,7 +494,6 @@ public class AiClassifierService : IAiClassifierService
                 IsAnalyzed = true,
                 ScanState = review ? ScanState.NeedsReview : ScanState.Done
             };
-            return localFile;
         }
     }
     
@@ -537,8 +533,8 @@ public class AiClassifierService : IAiClassifierService
         sb.AppendLine("Текст документа (начало, середина, конец):");
         // Only the first 3,000 characters are sent; for example, 10,000 characters of text become
         // 3,000 plus an ellipsis, which bounds the request size.
-        var fullText = text.Length > 3000 ? text.Substring(0, 3000) + "..." : text;
-        sb.AppendLine(fullText);
+        var excerpt = text.Length > 3000 ? text.Substring(0, 3000) + "..." : text;
+        sb.AppendLine(excerpt);
         sb.AppendLine();
         sb.AppendLine("ВАЖНЫЕ ПРАВИЛА:");
         sb.AppendLine("1. Категория и подкатегория должны быть совместимы.");

@@ -25,9 +25,9 @@ public class HashService : IHashService
     }
 
     /// <summary>
-    /// Runs synchronously despite its name; a missing root gives an empty set.
+    /// A missing root gives an empty set.
     /// </summary>
-    public HashSet<string> LibraryHashesAsync(string libraryRoot)
+    public HashSet<string> LibraryHashes(string libraryRoot)
     {
         var hashes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
         if (string.IsNullOrWhiteSpace(libraryRoot) || !Directory.Exists(libraryRoot))

@@ -6,5 +6,5 @@ namespace PDFOrganizerWindows.Services;
 public interface IHashService
 {
     string ComputeSha256(string filePath);
-    HashSet<string> LibraryHashesAsync(string libraryRoot);
+    HashSet<string> LibraryHashes(string libraryRoot);
 }

@@ -160,7 +160,6 @@ public class LocalizationManager : INotifyPropertyChanged
     /// lets a selector pair an index in one with the other.
     /// </summary>
     public IReadOnlyList<string> LanguageNames { get; } = Enum.GetValues<AppLanguage>()
-        .Cast<AppLanguage>()
         .Select(language => language.NativeName())
         .ToList();
     /// <summary>

@@ -62,7 +62,7 @@ namespace PDFOrganizerWindows.Services
             lock (_lock)
             {
                 var data = LoadAll();
-                return data.TryGetValue(path, out var count) ? count : (int?)null;
+                return data.TryGetValue(path, out var count) ? count : null;
             }
         }
 

@@ -379,7 +379,7 @@ namespace PDFOrganizerWindows.Services
             _categories.AddRange(SpecialCategoryNames);
 
             var language = LocalizationManager.Instance.CurrentLanguage;
-            foreach (var category in Enum.GetValues<PDFCategory>().Cast<PDFCategory>().Where(c => c != PDFCategory.Other))
+            foreach (var category in Enum.GetValues<PDFCategory>().Where(c => c != PDFCategory.Other))
             {
                 var localizedName = category.FolderName(language);
                 if (!_categories.Contains(localizedName, StringComparer.OrdinalIgnoreCase))

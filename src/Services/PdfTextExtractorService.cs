@@ -11,7 +11,7 @@ using PdfDoc = UglyToad.PdfPig.PdfDocument;
 namespace PDFOrganizerWindows.Services;
 
 /// <summary>
-/// Extracts text from PDFs using PdfPig (physical zones), with O_image fallback via OCR.
+/// Extracts text from PDFs using PdfPig (physical zones), with image fallback via OCR.
 /// After extraction, updates the page count store for sortable page column.
 /// </summary>
 public class PdfTextExtractorService
@@ -102,7 +102,7 @@ public class PdfTextExtractorService
                     {
                         var ocrResult = _ocr.RecognizeFromImage(png);
                         if (!string.IsNullOrWhiteSpace(ocrResult.Text))
-                            ocrParts.Add(ocrResult.Text!);
+                            ocrParts.Add(ocrResult.Text);
                     }
                 }
                 if (ocrParts.Any())
@@ -125,7 +125,7 @@ public class PdfTextExtractorService
     }
 
     /// <summary>
-    /// Full document text for Content search: all pages up to maxChars, then O_image fallback if shorter than 20 chars.
+    /// Full document text for Content search: all pages up to maxChars, then OCR fallback if shorter than 20 chars.
     /// </summary>
     public string ExtractSearchableText(string path)
     {

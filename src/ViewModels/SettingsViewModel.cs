@@ -108,7 +108,6 @@ public partial class SettingsViewModel : ObservableObject
     /// lightTheme text and every other value to darkTheme.
     /// </summary>
     public IReadOnlyList<string> ThemeNames => Enum.GetValues<ThemeMode>()
-        .Cast<ThemeMode>()
         .Select(theme => LocalizationManager.Instance.T(theme == ThemeMode.Light ? "lightTheme" : "darkTheme"))
         .ToList();
 

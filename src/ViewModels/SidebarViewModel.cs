@@ -88,8 +88,7 @@ namespace PDFOrganizerWindows.ViewModels
                 }
 
                 // Contar total para categoría padre
-                int totalCount = allFiles.Count(f => f.Category == cat && f.CustomCategoryName == null);
-                catNode.Count = totalCount;
+                catNode.Count = allFiles.Count(f => f.Category == cat && f.CustomCategoryName == null);
 
                 CategoryTree.Add(catNode);
             }
@@ -121,9 +120,8 @@ namespace PDFOrganizerWindows.ViewModels
                 }
 
                 // Contar total para categoría personalizada
-                int totalCustomCount = allFiles.Count(f =>
+                catNode.Count = allFiles.Count(f =>
                     string.Equals(f.CustomCategoryName, customCat, StringComparison.OrdinalIgnoreCase));
-                catNode.Count = totalCustomCount;
 
                 CategoryTree.Add(catNode);
             }
@@ -150,7 +148,7 @@ namespace PDFOrganizerWindows.ViewModels
                 // Looks the old selection up by name through each root's FindChild. If nothing
                 // matches, the selection is cleared; otherwise the matching node of the new tree
                 // becomes the selected and active one.
-                if (!FindNode(SelectedCategory.Name))
+                if (!ContainsNode(SelectedCategory.Name))
                     SelectedCategory = null;
                 else
                 {
@@ -160,7 +158,7 @@ namespace PDFOrganizerWindows.ViewModels
             }
         }
 
-        private bool FindNode(string name)
+        private bool ContainsNode(string name)
         {
             foreach (var node in CategoryTree)
             {
