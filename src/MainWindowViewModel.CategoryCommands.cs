@@ -44,7 +44,7 @@ public partial class MainWindowViewModel
             var catIcon = manager.GetCategoryIcon(cat.ToString(), emoji);
             // The folder-name array is indexed by the numeric value of the current language, so
             // the displayed name follows the language setting.
-            var catName = cat.AllFolderNames()[(int)LocalizationManager.Instance.CurrentLanguage];
+            var catName = cat.FolderName();
 
             // Count starts at 0 and is filled in only after all the children are added.
             var catNode = new CategoryNode(catName, catIcon, 0, false)
@@ -62,7 +62,7 @@ public partial class MainWindowViewModel
                 // Files assigned to a custom category are left out of every built-in count, even
                 // when their Category field matches.
                 var subCount = _pdfLibraryService.Files.Count(f => f.Category == cat && f.Subcategory == sub && f.CustomCategoryName == null);
-                var subName = sub.AllFolderNames()[(int)LocalizationManager.Instance.CurrentLanguage];
+                var subName = sub.FolderName();
                 catNode.AddChild(new CategoryNode(subName, "📄", subCount, false) 
                 { 
                     IsBuiltIn = true,
@@ -528,7 +528,7 @@ public partial class MainWindowViewModel
             return;
         // A name that matches a built-in subcategory folder is rejected before the manager is
         // asked.
-        if (builtInCategory.Subcategories().Any(sub => PdfSubcategoryExtensions.MatchesFolder(sub, name)))
+        if (builtInCategory.Subcategories().Any(sub => sub.MatchesFolder(name)))
         {
             StatusMessage = LocalizationManager.Instance.T("subcategoryExists");
             return;
@@ -542,7 +542,7 @@ public partial class MainWindowViewModel
                 {
                     // The subfolder goes under the built-in category's folder name for the current
                     // language.
-                    var categoryFolder = Path.Combine(libraryRoot, PdfCategoryExtensions.FolderName(builtInCategory, LocalizationManager.Instance.CurrentLanguage));
+                    var categoryFolder = Path.Combine(libraryRoot, builtInCategory.FolderName());
                     Directory.CreateDirectory(Path.Combine(categoryFolder, name));
                 }
                 catch (Exception ex)

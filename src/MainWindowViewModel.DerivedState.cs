@@ -547,7 +547,7 @@ namespace PDFOrganizerWindows
                     // default when the key is missing.
                     _categoryCounts.TryGetValue(cat, out var count);
                     return new CategoryStatItem(
-                        cat.AllFolderNames()[(int)language],
+                        cat.FolderName(language),
                         cat.Emoji(),
                         count,
                         cat.ColorHex(),

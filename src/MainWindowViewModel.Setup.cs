@@ -568,7 +568,7 @@ public partial class MainWindowViewModel : ObservableObject
     /// <summary>
     /// Does nothing without an existing library folder or when both languages are equal; from is
     /// used only in that check. For each built-in category except Other, the target name is
-    /// AllFolderNames()[(int)to], so the list order must match the AppLanguage numeric values. If
+    /// FolderName(to), so the list order must match the AppLanguage numeric values. If
     /// to is 1, the second name is used. Subfolders are searched inside the renamed category
     /// folder.
     /// </summary>
@@ -582,7 +582,7 @@ public partial class MainWindowViewModel : ObservableObject
         {
             if (category == PDFCategory.Other) continue;
 
-            var targetFolderName = category.AllFolderNames()[(int)to];
+            var targetFolderName = category.FolderName(to);
             var folderPath = FindLocalizedFolder(LibraryPath, category, targetFolderName);
             if (folderPath is null) continue;
 
@@ -591,7 +591,7 @@ public partial class MainWindowViewModel : ObservableObject
 
             foreach (var sub in category.Subcategories())
             {
-                var targetSubName = sub.AllFolderNames()[(int)to];
+                var targetSubName = sub.FolderName(to);
                 var subPath = FindLocalizedSubfolder(newPath, sub, targetSubName);
                 if (subPath is null) continue;
 
