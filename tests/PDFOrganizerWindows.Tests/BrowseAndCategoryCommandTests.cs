@@ -7,8 +7,8 @@ using Xunit;
 
 namespace PDFOrganizerWindows.Tests;
 
-// Jobs 24-34: browse, sort and filters, and the category commands of the tree's context menu.
-public class Jobs24to34Tests
+// Browse, sort and filters, and the category commands of the tree's context menu.
+public class BrowseAndCategoryCommandTests
 {
     private static AppLanguage Lang => LocalizationManager.Instance.CurrentLanguage;
     private static string T(string key, params object[] args) => LocalizationManager.Instance.T(key, args);

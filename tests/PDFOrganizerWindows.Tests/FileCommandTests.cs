@@ -1,4 +1,4 @@
-// Jobs 12-22 (JOBS.md): import by drop, moves by drag and by command, selection, open, show in the
+// Import by drop, moves by drag and by command, selection, open, show in the
 // file manager, delete, copy to a folder; each through the App's own main window and view model.
 // The window's drop handlers read the Avalonia 11 IDataObject, so the drop is sent in that form.
 #pragma warning disable CS0618
@@ -18,7 +18,7 @@ using Xunit;
 
 namespace PDFOrganizerWindows.Tests;
 
-public class Jobs12to22Tests
+public class FileCommandTests
 {
     private static readonly string[] InvoiceText = new[] { "INVOICE No. 2024-117", "Payment due within 30 days." }
         .Concat(Enumerable.Range(0, 300).Select(_ => "Invoice payment line " + Guid.NewGuid())).ToArray();

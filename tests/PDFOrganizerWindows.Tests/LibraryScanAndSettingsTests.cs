@@ -1,5 +1,5 @@
-// Jobs 1-11 and 35-43 of JOBS.md (start, close, library, scans, book check, watching, settings,
-// language, theme, help, about, plugin view models) through the window and view model the App builds.
+// Start, close, library, scans, book check, watching, settings, language, theme, help, about and
+// the plugin view models, through the window and view model the App builds.
 using System.Text.Json;
 using Avalonia;
 using Avalonia.Controls;
@@ -19,7 +19,7 @@ using Xunit;
 
 namespace PDFOrganizerWindows.Tests;
 
-public class Jobs1to11And35to43Tests
+public class LibraryScanAndSettingsTests
 {
     private const string Invoice = "Invoice No. 2024-117: payment due within 30 days, total 1,250.00 EUR incl. tax.";
     private const string Contract = "Employment contract between the parties. The agreement is governed by law; signed before a notary.";
