@@ -453,7 +453,7 @@ public partial class MainWindowViewModel : ObservableObject
                 // Only while the window is active: nothing is visibly out of
                 // date on an unfocused window, and the scan costs disk reads
                 // proportional to the whole library.
-                if (WindowListFixer.IsAnyAppWindowActive())
+                if (AppWindowActivity.IsAnyAppWindowActive())
                 {
                     // This call runs on the background task rather than the UI thread; a change it
                     // found is committed on the UI thread and the views follow it there. A library

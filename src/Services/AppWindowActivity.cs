@@ -9,7 +9,7 @@ using Avalonia.Threading;
 
 namespace PDFOrganizerWindows.Services;
 
-public static class WindowListFixer
+public static class AppWindowActivity
 {
     public static bool IsAnyAppWindowActive()
     {
