@@ -189,7 +189,7 @@ public partial class MainWindowViewModel : ObservableObject
                             // A cached count over 30 queues the file unless it is already Tech
                             // with subcategory None. For example, a 45-page file already in
                             // Tech/None is skipped, but the same file in another category is moved.
-                            if (cached.Value > 30 && (file.Category != PDFCategory.Tech || file.Subcategory != PDFSubcategory.None))
+                            if (cached.Value > AiClassifierService.BookPageCount && (file.Category != PDFCategory.Tech || file.Subcategory != PDFSubcategory.None))
                                 pending.Add((file, cached.Value));
                             // A cached file is never reopened, even when it is not queued.
                             continue;
@@ -214,7 +214,7 @@ public partial class MainWindowViewModel : ObservableObject
                             {
                                 _pageCountStore.SetPageCount(file.Path, pageCount);
 
-                                if (pageCount > 30)
+                                if (pageCount > AiClassifierService.BookPageCount)
                                     pending.Add((file, pageCount));
                             }
                         }

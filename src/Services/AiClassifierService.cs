@@ -38,7 +38,7 @@ public class AiClassifierService : IAiClassifierService
     private readonly int _delayBetweenRequests;
     
     // Книга определяется ТОЛЬКО по числу страниц (>30), а не по размеру
-    private const int BookPageCount = 30;
+    internal const int BookPageCount = 30;
     /// <summary>
     /// Files with a known size below this many bytes are sent to review without classification; a
     /// size of 0 (lookup failed) skips that rule.

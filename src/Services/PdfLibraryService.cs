@@ -315,7 +315,7 @@ namespace PDFOrganizerWindows.Services
             var cachedPageCount = _pageCountStore.GetPageCount(path);
             
             // Collection/Book heuristic: > 30 pages -> Tech (unless already in Tech or a custom category)
-            if (cachedPageCount.HasValue && cachedPageCount.Value > 30 && category != PDFCategory.Tech && customCategoryName == null)
+            if (cachedPageCount.HasValue && cachedPageCount.Value > AiClassifierService.BookPageCount && category != PDFCategory.Tech && customCategoryName == null)
             {
                 // Example: 31 cached pages move a file from a built-in category to Tech and drop
                 // its subcategory. 30 pages, or any custom category, keep the folder result.
