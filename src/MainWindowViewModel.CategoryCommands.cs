@@ -42,8 +42,8 @@ public partial class MainWindowViewModel
             // The icon is looked up under the enum name, the same key ChangeCategoryIconAsync
             // writes for built-ins, and falls back to the enum's own emoji.
             var catIcon = manager.GetCategoryIcon(cat.ToString(), emoji);
-            // The folder-name array is indexed by the numeric value of the current language, so
-            // the displayed name follows the language setting.
+            // The folder name is the current language's, so the displayed name follows the
+            // language setting.
             var catName = cat.FolderName();
 
             // Count starts at 0 and is filled in only after all the children are added.
